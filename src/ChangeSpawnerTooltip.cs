@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class ChangeSpawnerTooltip : MonoBehaviour
+{
+    /// <summary>
+    /// Forwards the toggle value to the spawner manager.
+    /// </summary>
+    public void ChangeAlwaysShowTooltip(bool AlwaysShowTooltip)
+    {
+        AutoCleanupSingleton<SpawnerManager>.Instance.changeConstantTooltip(AlwaysShowTooltip);
+
+    }
+}

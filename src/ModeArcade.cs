@@ -1,0 +1,121 @@
+using System;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+/// <summary>
+/// Timed challenge; ends on timer expiry or when lives reach zero, then leads to the mistake review
+/// after a pause.
+/// </summary>
+public class ModeArcade : Mode
+{
+    public override void play()
+    {
+        // The timer only advances while launched and before the game is flagged finished.
+        if (AutoCleanupSingleton<GameManager>.Instance.CurrentGame.GameTimer.isTimerLaunch && !AutoCleanupSingleton<GameManager>.Instance.CurrentGame.isGameFinish())
+        {
+            AutoCleanupSingleton<GameManager>.Instance.CurrentGame.GameTimer.updateTimer();
+        }
+    }
+
+    public override void stopAndNext()
+    {
+        stop();
+        //MAKE THE PLAYER TAKE A PAUSE
+        AutoCleanupSingleton<ModeManager>.Instance.setModeAfterDelay(new ModeFixe(), 3.5f);
+    }
+
+    public override void init()
+    {
+        Debug.Log("Mode Arcade");
+        setSpeedLinearConveyor(0.5f);
+
+        // Every subscription here must be removed in stop, since these events are static and
+        // outlive this mode.
+        TimerUtils.onTimerFinish += handleTimerFinish;
+        PlayerData.onLifeChange += handleLifeFinish;
+
+        Garbage.onGoodWasteEnter += wasteEnterOnGoodGarbage;
+        Garbage.onWrongWasteEnter += wasteEnterOnBadGarbage;
+        Ground.onWasteEnterGroundEvent += wasteEnterOnGround;
+        AutoCleanupSingleton<SpawnerManager>.Instance.cleanAllWastesInScene();
+        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.GameTimer.isTimerLaunch = false;
+        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.CurrentSettings.difficulty.ToString().ToLower();
+        AutoCleanupSingleton<RaycastManager>.Instance.clearHands();
+        AutoCleanupSingleton<SpawnerManager>.Instance.ClearDifficultyData();
+        // Spawning starts after a 6 second delay so the challenge screen can show first.
+        AutoCleanupSingleton<SpawnerManager>.Instance.startWastesSpawnsAfterSeconds(6);
+
+        ModeUIManager.Instance.showScreen(this);
+
+        base.init();
+    }
+
+    public override void stop()
+    {
+        TimerUtils.onTimerFinish -= handleTimerFinish;
+        PlayerData.onLifeChange -= handleLifeFinish;
+        Garbage.onGoodWasteEnter -= wasteEnterOnGoodGarbage;
+        Garbage.onWrongWasteEnter -= wasteEnterOnBadGarbage;
+        Ground.onWasteEnterGroundEvent -= wasteEnterOnGround;
+        AutoCleanupSingleton<SpawnerManager>.Instance.cleanAllWastesAndStopSpawn();
+        AutoCleanupSingleton<SpawnerManager>.Instance.UnsuscribeExceptionSpawn();
+        AutoCleanupSingleton<RaycastManager>.Instance.clearHands();
+    }
+
+    /// <summary>
+    /// Ends the mode when life reaches zero or below.
+    /// </summary>
+    void handleLifeFinish(int life)
+    {
+        if (life <= 0)
+        {
+            modeFinished();
+        }
+    }
+
+    void handleTimerFinish()
+    {
+        modeFinished();
+    }
+
+    public void wasteEnterOnGoodGarbage(Garbage garbage, Waste waste)
+    {
+        int lastScore = AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.Score;
+        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.addAction(new ActionPlayer(waste, garbage, false));
+        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.StrikeData.addStrike();
+        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.setScore(waste.ScorePoint);
+
+        // Garbage bins are reshuffled each time the score crosses a multiple of 300, e.g. 280 to
+        // 310 triggers once, 310 to 350 does not.
+        int ScoreOn300 =(int)(AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.Score/300f);
+        if (ScoreOn300 > 0 && AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.Score >= 300*ScoreOn300 && lastScore < 300*ScoreOn300)
+        {
+            AutoCleanupSingleton<GarbageGameManager>.Instance.HandleRandomGarbagesPlaces();
+        }
+    }
+
+    public void wasteEnterOnBadGarbage(Garbage garbage, Waste waste)
+    {
+        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.addAction(new ActionPlayer(waste, garbage, true));
+        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.StrikeData.resetStrike();
+
+        // A life count of -1 means unlimited lives, so no life is taken.
+        if (AutoCleanupSingleton<GameManager>.Instance.CurrentGame.CurrentSettings.nbLives != -1)
+        {
+            AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.addLife(-1);
+        }
+    }
+
+    /// <summary>
+    /// A waste dropped on the ground breaks the strike but costs no life.
+    /// </summary>
+    public void wasteEnterOnGround(Waste waste)
+    {
+        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.StrikeData.resetStrike();
+    }
+
+    public override string ToString()
+    {
+        return "Challenge";
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class ShutdownSystem
+{
+    public static void Shutdown()
+    {
+    }
+}

@@ -1,0 +1,67 @@
+using UnityEngine;
+using UnityEngine.UI;
+/// <summary>
+/// Animates a combo ring toward the latest streak progression over lerpDuration seconds.
+/// </summary>
+public abstract class TorusCharging : MonoBehaviour
+{
+    private float lerpDuration = 0.5f;
+    private float time;
+    private float progressionToReach;
+    private float actualProgression;
+    private bool isCharging;
+
+    protected abstract void setProgression(float progression);
+    protected abstract void setColor(Color color);
+
+    protected virtual void Awake()
+    {
+        StrikeData.onStrikeChange += handleStrikeChange;
+        StrikeData.onCheckPointStrikeChange += handleCheckPointStrikeChange;
+    }
+
+    protected virtual void OnDestroy()
+    {
+        StrikeData.onStrikeChange -= handleStrikeChange;
+        StrikeData.onCheckPointStrikeChange -= handleCheckPointStrikeChange;
+    }
+
+    /// <summary>
+    /// Resets the lerp start to 0 because the ring restarts empty for the new stage.
+    /// </summary>
+    protected virtual void handleCheckPointStrikeChange(StrikeData strikeData)
+    {
+        setColor(strikeData.CurrentDifficultyColor);
+        actualProgression = 0;
+    }
+
+    /// <summary>
+    /// Restarts the lerp from actualProgression, which only advances once a previous lerp finishes.
+    /// </summary>
+    private void handleStrikeChange(StrikeData strikeData)
+    {
+        isCharging = true;
+        progressionToReach = strikeData.ToProgression;
+        time = 0;
+    }
+
+    /// <summary>
+    /// The final frame before the else may not reach the target exactly; the else snaps the stored
+    /// value but does not redraw.
+    /// </summary>
+    void Update()
+    {
+        if (isCharging) {
+            if (time < lerpDuration)
+            {
+                setProgression(Mathf.Lerp(actualProgression, progressionToReach, time / lerpDuration));
+                time += Time.deltaTime;
+            }
+            else
+            {
+                actualProgression = progressionToReach;
+                isCharging = false;
+            }   
+        }
+    }
+}
