@@ -52,6 +52,7 @@ public class GameManager : AutoCleanupSingleton<GameManager>
         NetworkManager.onStopGame += launchStopGame;
         GameRoomManager.OnStopGame += launchStopGame;
         PanelConfiguration.onPlay += initGameData;
+        NetworkManager.onStartGame += launchGameFromNetwork;
         
     }
 
@@ -61,6 +62,7 @@ public class GameManager : AutoCleanupSingleton<GameManager>
         NetworkManager.onStopGame -= launchStopGame;
         GameRoomManager.OnStopGame -= launchStopGame;
         PanelConfiguration.onPlay -= initGameData;
+        NetworkManager.onStartGame -= launchGameFromNetwork;
     }
 
 
@@ -94,6 +96,12 @@ public class GameManager : AutoCleanupSingleton<GameManager>
         startGame(currentGame);
     }
     
+    private void launchGameFromNetwork(int difficulty)
+    {
+        initGameDataBeforeDifficulty();
+        launchArcadeGame((GameDifficulty.Difficulty)difficulty);
+    }
+
     public void launchPauseGame(bool isPause)
     {
         if (isPause) {

@@ -68,7 +68,7 @@ public class NetworkStateManager : AutoCleanupSingleton<NetworkStateManager>
     /// </summary>
     IEnumerator checkInternetConnexion(Action<bool> action)
     {
-        UnityWebRequest www = UnityWebRequest.Get("https://connectivity-check.example/");
+        UnityWebRequest www = UnityWebRequest.Get(NetworkFileSingleton.Instance.CheckConnexionAddress);
         yield return www.SendWebRequest();
 
         if (www.error != null)

@@ -157,7 +157,7 @@ public static class PersistanceData
     {
         string fileStatJson = PREFIX_GAMESTAT;
         // Needs at least two loaded scenes, because index 1 is the second one.
-        string nomScene = SceneManager.GetSceneAt(1).name;
+        string nomScene = UnityEngine.SceneManagement.SceneManager.GetSceneAt(1).name;
         string extention=".json";
         // Names the file gameStatistique_<scene>_dd-MM-yyyy.json, so each scene starts a new file
         // every day.

@@ -54,6 +54,8 @@ public class SceneManager : AddressableAbstract<SceneManager>
 
         UnityEngine.SceneManagement.SceneManager.sceneLoaded += HandleSceneLoaded;
         UnityEngine.SceneManagement.SceneManager.sceneUnloaded += HandleSceneUnloaded;
+        NetworkManager.onLoadSceneDownload += loadSceneDownloadManager;
+        NetworkManager.onChangeScene += loadSceneFromName;
 
         if (!UnityEngine.SceneManagement.SceneManager.GetSceneByName(SCENE_DOWNLOAD_MANAGER).isLoaded)
         {
@@ -65,6 +67,8 @@ public class SceneManager : AddressableAbstract<SceneManager>
     {
         UnityEngine.SceneManagement.SceneManager.sceneLoaded -= HandleSceneLoaded;
         UnityEngine.SceneManagement.SceneManager.sceneUnloaded -= HandleSceneUnloaded;
+        NetworkManager.onLoadSceneDownload -= loadSceneDownloadManager;
+        NetworkManager.onChangeScene -= loadSceneFromName;
     }
 
     private void HandleSceneLoaded(Scene scene, LoadSceneMode load)
@@ -177,6 +181,11 @@ public class SceneManager : AddressableAbstract<SceneManager>
         multipleAdditiveScenes = false;
 
         StartCoroutine(loadingSceneFromApk(sceneName, LoadSceneMode.Additive));
+    }
+
+    private void loadSceneDownloadManager()
+    {
+        loadSceneFromName(SCENE_DOWNLOAD_MANAGER);
     }
 
     private IEnumerator loadingSceneFromApk(string sceneName, LoadSceneMode options)

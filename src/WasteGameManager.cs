@@ -6,7 +6,7 @@ using LucidSightTools;
 public class WasteGameManager : AutoCleanupSingleton<WasteGameManager>
 {
     private List<(GameDifficulty.Difficulty, List<string>)> wastesListDifficulty = new List<(GameDifficulty.Difficulty, List<string>)>();
-    public List<(GameDifficulty.Difficulty, List<string>)> WastesListDifficulty { get { return wastesListDifficulty; } set { wastesListDifficulty = value; } }
+    public List<(GameDifficulty.Difficulty, List<string> wastesName)> WastesListDifficulty { get { return wastesListDifficulty; } set { wastesListDifficulty = value; } }
     public TooltipWaste TooltipPrefab;
 
     void Start()

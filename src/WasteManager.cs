@@ -39,7 +39,7 @@ public class WasteManager : AddressableAbstract<WasteManager>
         }
 
         if (sizeToDownload > 0) { StartCoroutine(base.download()); }
-        else { StartCoroutine(base.load()); }
+        else { StartCoroutine(load()); }
     }
     public override IEnumerator load()
     {

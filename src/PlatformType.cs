@@ -1,0 +1,5 @@
+public enum PlatformType
+{
+    Table_Tactile,
+    Tablette
+}
