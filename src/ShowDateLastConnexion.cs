@@ -18,8 +18,8 @@ public class ShowDateLastConnexion : MonoBehaviour
     private void LateUpdate() {
         // Polls PlayerPrefs each frame and refreshes only when the stored time changes.
         if (lastTime != PlayerPrefs.GetInt("lastConnexion")) {
-            updateTextLastConnexion();
             lastTime = PlayerPrefs.GetInt("lastConnexion");
+            updateTextLastConnexion();
         }
     }
 

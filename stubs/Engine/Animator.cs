@@ -83,7 +83,7 @@ namespace UnityEngine
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo { name = current?.name };
+            new AnimatorStateInfo { name = (current ?? controller?.Get(controller.defaultState))?.name };
 
         void Enter(string name)
         {

@@ -64,14 +64,14 @@ namespace UnityEngine
             }
         }
 
-        // Moves the body, then sets a falling body down on a solid collider it crossed from above (no rotation).
+        // Moves the body, then sets a falling body down on a solid collider its centre was above (no rotation).
         internal void Step(float dt, List<Collider> all)
         {
             if (isKinematic) { velocity = angularVelocity = accel = Vector3.zero; return; }
             if (useGravity) velocity += Physics.gravity * dt;
             velocity += accel * dt; accel = Vector3.zero;
             var mine = all.FindAll(c => !c.isTrigger && c.attachedRigidbody == this);
-            var before = mine.ConvertAll(c => c.bounds.min.y);
+            var before = mine.ConvertAll(c => c.bounds.center.y);
             transform.position += velocity * dt;
             if (velocity.y > 0) return;
             float lift = 0;

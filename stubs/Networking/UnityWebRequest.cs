@@ -36,12 +36,17 @@ namespace UnityEngine.Networking
             body = new FormUrlEncodedContent(form?.fields ?? new List<KeyValuePair<string, string>>())
         };
 
+        // Host-facing: requests sent whose answer has not come in yet (tests wait for them in real time).
+        public static int InFlight => Volatile.Read(ref inFlight);
+        static int inFlight;
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation();
             cts = new CancellationTokenSource();
             if (timeout > 0) cts.CancelAfter(TimeSpan.FromSeconds(timeout));
             var token = cts.Token;
+            Interlocked.Increment(ref inFlight);
             Task.Run(() => Run(token, op));
             return op;
         }
@@ -71,6 +76,7 @@ namespace UnityEngine.Networking
             catch (Exception e) when (e is HttpRequestException || e is IOException || e is UnauthorizedAccessException) { res = Result.ConnectionError; err = "Cannot connect to destination host"; }
             catch (Exception e) { res = Result.DataProcessingError; err = e.Message; }
             // The state changes on the loop thread, at a frame, as under Unity.
+            Interlocked.Decrement(ref inFlight);
             Loop.Post(() => { error = err; result = res; done = true; op.Finish(); });
         }
 
