@@ -259,7 +259,7 @@ public static class InGameScenes
         Set(hud, "livesPrefab", lifeIcons);
         Set(hud, "LifeBars", lifeBars);
         var bars = Ui("DifficultyBars", o);
-        for (int i = 0; i < 3; i++) Img("DifficultyBar" + (i + 1), bars.transform);
+        for (int i = 0; i < 3; i++) Img("DifficultyBar" + (i + 1), bars.transform).color = new Color(0.5f, 0.5f, 0.5f); // unlit until the chosen difficulty lights it
         Set(hud, "difficultyContainer", bars.transform);
         var heart = Ui<TableHeartAnim>("LivesHeart", o);
         var heartShape = Ui("Heart", heart.transform);

@@ -168,6 +168,10 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
         onNeedDownloadAffichette -= () => { checkAssociateTier = true; checkGameConfigReady = true; };
         WasteManager.onWastesFileChecked -= () => checkWasteFile = true;
         GarbageManager.onDownloadedAffichette -= () => checkAffichettes = true;
+        // New lambdas remove nothing: the handlers that act through this instance are removed by their target.
+        DownloadUIManager.onClickCleanApp -= cleanApplication;
+        foreach (Action<string> d in SceneManager.OnSceneLoaded?.GetInvocationList() ?? new Delegate[0]) if (d.Target == this) SceneManager.OnSceneLoaded -= d;
+        foreach (Action d in onNeedDownloadAffichette?.GetInvocationList() ?? new Delegate[0]) if (d.Target == this) onNeedDownloadAffichette -= d;
     }
 
     public void launchCheckAppReady()

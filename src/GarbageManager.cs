@@ -27,9 +27,13 @@ public class GarbageManager: AddressableAbstract<GarbageManager>
     protected override void Start()
     {
         base.Start();
-        // The lambda is never removed from the event, so it keeps this instance referenced after
-        // it is destroyed.
-        AppManager.onNeedDownloadAffichette += () => this.downloadAffichettes();
+        AppManager.onNeedDownloadAffichette += downloadAffichettes;
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        AppManager.onNeedDownloadAffichette -= downloadAffichettes;
     }
 
     public override IEnumerator load()

@@ -65,6 +65,7 @@ public class SceneManager : AddressableAbstract<SceneManager>
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         UnityEngine.SceneManagement.SceneManager.sceneLoaded -= HandleSceneLoaded;
         UnityEngine.SceneManagement.SceneManager.sceneUnloaded -= HandleSceneUnloaded;
         NetworkManager.onLoadSceneDownload -= loadSceneDownloadManager;

@@ -100,15 +100,15 @@ public class StrikeData {
     }
 
     /// <summary>
-    /// Moving past the last index leaves strike, values and colour as they were and sends no event.
+    /// Moving past the last index leaves values and colour as they were and sends no event.
     /// </summary>
     private void passCheckpoint() {
         checkpointID++;
+        strike = 0;
         if (checkpointID < checkpoints.Length) {
             currentWasteValue = checkpoints[checkpointID].pointsPerWaste;
             currentDifficultyColor = checkpoints[checkpointID].difficultyColor;
             SpawnerManager.Instance.spawnInterval = checkpoints[checkpointID].spawnInterval;
-            strike = 0;
             changeCheckPointStrikeEvent();
         }
     }

@@ -39,7 +39,7 @@ public class TimerUtils
     /// This is the seconds part of the remaining time: 95 seconds left gives 35, with Minutes
     /// giving 1.
     /// </summary>
-    public float Seconde => (totalTime - timeSpawn) % 60;
+    public float Seconde => Mathf.Floor((totalTime - timeSpawn) % 60);
 
     public float Minutes => Mathf.Floor((totalTime - timeSpawn) / 60);
 

@@ -23,7 +23,7 @@ namespace UnityEngine
         public static event Action<float> PhysicsStep;
         public static event Action<float> LateStep;
         static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
-        static readonly LoopContext context = new LoopContext();
+        static LoopContext context = new LoopContext();
         static int loopThread = -1;
         static float fixedAcc;
         internal static bool InFrame;
@@ -137,11 +137,12 @@ namespace UnityEngine
             Time.fixedDeltaTime = 0.02f;
             fixedAcc = 0f;
             HasQuit = false;
+            context = new LoopContext(); // an earlier session's async continuations are dropped, as when play mode stops
         }
 
         sealed class LoopContext : SynchronizationContext
         {
-            public override void Post(SendOrPostCallback d, object state) => posted.Enqueue(() => d(state));
+            public override void Post(SendOrPostCallback d, object state) { if (this == context) posted.Enqueue(() => d(state)); }
             public override void Send(SendOrPostCallback d, object state)
             {
                 if (OnLoopThread) { d(state); return; }

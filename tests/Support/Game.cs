@@ -38,7 +38,7 @@ public static class Game
     // A fresh device folder and settings pointing at the servers (web port 0: an unreachable web service); returns the folder.
     public static string Setup(Servers servers, string device = Configured, bool online = true)
     {
-        Loop.Reset();
+        End();
         var dir = Directory.CreateTempSubdirectory("waste-device-").FullName;
         int web = online ? servers.Web.Port : ServerProcess.FreePort();
         Host.Setup(dir, device, Host.WriteNetworkSettings(Path.Combine(dir, "settings"), web, servers.Rooms.Port, servers.Remote.Port));
@@ -93,5 +93,10 @@ public static class Game
         Frame();
     }
 
-    public static void End() => Loop.Reset();
+    // A challenge still running is stopped first, as its handlers of static events outlive the scenes.
+    public static void End()
+    {
+        (Object.FindObjectOfType<ModeManager>()?.CurrentMode as ModeArcade)?.stop();
+        Loop.Reset();
+    }
 }

@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+[Collection("engine")]
+public class RoundTests : IDisposable
+{
+    readonly Servers servers;
+    public RoundTests(Servers servers) => this.servers = servers;
+
+    static GameData Current => Object.FindObjectOfType<GameManager>().CurrentGame;
+    static string Text(string name) => Game.Find(name).GetComponent<TMP_Text>().text;
+    static bool Shown(string panel) => Game.Find(panel).GetComponent<CanvasGroup>().alpha == 1;
+    static Waste[] Wastes() => Object.FindObjectsOfType<Waste>();
+    static Waste Top() => Wastes().OrderByDescending(w => w.transform.position.y).FirstOrDefault();
+    static Garbage[] Bins() => Object.FindObjectsOfType<Garbage>().OrderBy(g => g.transform.position.x).ToArray();
+    static bool IsRight(Waste waste, Garbage bin) => waste.WasteGameData.WasteCategories[0].name == bin.GarbageData.Category.name;
+    static string BinPoint(Garbage bin) => $"{450 + 340 * Array.IndexOf(Bins(), bin)} 795";
+    static int Seconds(string chrono) => int.Parse(chrono[..2]) * 60 + int.Parse(chrono[3..]);
+
+    // Where a world point shows on the screen (the camera 3 m above the floor looks straight down, 60° high).
+    static string Point(Vector3 p)
+    {
+        float d = (3 - p.y) * 0.57735f;
+        return $"{(p.x / d / 1.77778f + 1) * 960:0} {(p.z / d + 1) * 540:0}";
+    }
+
+    static void Drag(string from, string to, bool touch = false)
+    {
+        var verbs = touch ? new[] { "touch 1 {0} began", "touch 1 {0} moved", "touch 1 {0} ended" } : new[] { "mouse {0} down", "mouse {0} move", "mouse {0} up" };
+        Terminal.Run(string.Format(verbs[0], from));
+        Game.Frames(0.3f, 1 / 60f);
+        Terminal.Run(string.Format(verbs[1], to));
+        Game.Frames(0.3f);
+        Terminal.Run(string.Format(verbs[2], to));
+    }
+
+    // Drags the highest waste with the mouse onto its right bin (a wrong one, or the point given) and waits until it is gone.
+    static (Waste waste, Garbage bin) Throw(bool right = true, string to = null)
+    {
+        Game.Until(() => Top() != null, 10);
+        var waste = Top();
+        var bin = Bins().First(g => IsRight(waste, g) == right);
+        Drag(Point(waste.transform.position), to ?? BinPoint(bin));
+        Game.Until(() => !waste, 5);
+        return (waste, bin);
+    }
+
+    static string ToChallenge(Servers servers, params string[] toggles)
+    {
+        var dir = Game.ToConfiguration(servers);
+        foreach (var toggle in toggles) Game.Click(toggle);
+        Game.Click("PlayButton");
+        for (int round = 0; round < 2; round++)
+        {
+            Game.Until(() => Wastes().Length == 3);
+            Game.Frames(1);
+            for (int i = 0; i < 3; i++) Throw();
+        }
+        return dir;
+    }
+
+    [Fact]
+    public void PlayAfterTheButtonAnimationStartsAGameWithTheToggledSettingsAndBinsOnTheirSpots()
+    {
+        Game.ToConfiguration(servers);
+        foreach (var toggle in new[] { "ToggleAdults", "ToggleHard", "LivesToggle" }) Game.Click(toggle);
+        Game.Click("PlayButton");
+        Assert.Null(Current);
+        Game.Frames(1);
+        Assert.Equal((GameDifficulty.Difficulty.Hard, false, -1), (Current.CurrentSettings.difficulty, Current.CurrentSettings.isKid, Current.CurrentSettings.nbLives));
+        Assert.Equal("∞", Text("LivesText"));
+        Assert.True(Shown("GameOverlay") && !Shown("Configuration"));
+        for (int i = 1; i <= 4; i++) Assert.Equal(Game.Find("Spot" + i).transform.position, Game.Find("Garbage" + i).transform.position);
+    }
+
+    [Fact]
+    public void TutoShowsArrowsInitiationDoesNotAndEachEndsWhenItsThreeWastesAreSorted()
+    {
+        Game.ToConfiguration(servers);
+        Game.Click("PlayButton");
+        foreach (var (phase, arrows) in new[] { ("Tutoriel", true), ("Initiation", false) })
+        {
+            Game.Until(() => Wastes().Length == 3);
+            Game.Frames(1);
+            Assert.Equal(phase, Text("PhaseText"));
+            Assert.All(Wastes(), w => Assert.Equal(arrows, w.arrows.Single().gameObject.activeSelf));
+            for (int i = 0; i < 3; i++) Throw();
+        }
+        Game.Frame();
+        Assert.Equal("Challenge", Text("PhaseText"));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void APressCatchesAWasteThePointerDragsItAndReleaseDropsItInTheBin(bool touch)
+    {
+        Game.ToConfiguration(servers);
+        Game.Click("PlayButton");
+        Game.Until(() => Wastes().Length == 3);
+        Game.Frames(1);
+        var waste = Top();
+        var bin = Bins().First(g => IsRight(waste, g));
+        Drag(Point(waste.transform.position), BinPoint(bin), touch);
+        Assert.True(waste.IsCatched && waste.transform.position.z > 0.3f);
+        Assert.Equal(!touch, GameObject.Find("Trail") != null);
+        Game.Until(() => !waste, 5);
+        Assert.Equal("+10", bin.GetComponentInChildren<TMP_Text>().text);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void SortingScoresCostsALifePointsArrowsAndBringsGroundWastesBackFirst(bool unlimitedLives)
+    {
+        ToChallenge(servers, unlimitedLives ? new[] { "LivesToggle" } : new string[0]);
+        Throw();
+        Assert.Equal("10", Text("ScoreText"));
+        var events = new List<string>();
+        Action<Waste> spawned = w => events.Add(w.name), grounded = w => events.Add("ground");
+        Waste.onWasteSpawnEvent += spawned;
+        Ground.onWasteEnterGroundEvent += grounded;
+        var name = Throw(to: "1850 540").waste.name;
+        Game.Until(() => events.Last() != "ground");
+        Waste.onWasteSpawnEvent -= spawned;
+        Ground.onWasteEnterGroundEvent -= grounded;
+        Assert.Equal(name, events[events.IndexOf("ground") + 1]);
+        Assert.Equal(0, Current.PlayerData.StrikeData.Strike);
+
+        var (wrong, bin) = Throw(false);
+        Assert.Equal(unlimitedLives ? 3 : 2, Current.PlayerData.Life);
+        Assert.Equal(wrong.WasteData.Name, Text("WasteErrorText"));
+        Assert.Contains(Object.FindObjectsOfType<Arrow>(), a => a.origin == bin.transform && a.target.GetComponent<Garbage>().GarbageData.Category.name == wrong.WasteGameData.WasteCategories[0].name);
+
+        Game.Until(() => Top() != null);
+        var other = Bins().First(g => !IsRight(Top(), g));
+        Top().WasteGameData.WasteCategories.Add(other.GarbageData.Category);
+        Throw(to: BinPoint(other));
+        Assert.Equal("20", Text("ScoreText"));
+    }
+
+    [Fact]
+    public void ChallengeTimerWaitsForSpawningStagesAdd20SecondsBinsReshuffleAt300AndTimeEndsIt()
+    {
+        ToChallenge(servers);
+        var chrono = Text("ChronoText");
+        Game.Frames(5);
+        Assert.Equal((chrono, 0), (Text("ChronoText"), Wastes().Length));
+        for (int i = 0; i < 5; i++) Throw();
+        int left = Seconds(Text("ChronoText"));
+        Throw();
+        Assert.InRange(Seconds(Text("ChronoText")) - left, 15, 20);
+        Assert.Equal(new Color32(238, 238, 116, 255), (Color32)Game.Find("ComboBorder").GetComponent<Image>().color);
+        while (Current.PlayerData.Score < 300) Throw();
+        Game.Frame();
+        Assert.All(Bins(), b => Assert.True(b.ApparitionAnimator.GetCurrentAnimatorStateInfo(0).IsName("Warning_Anim_Garbage")));
+        Game.Frames(3);
+        Throw();
+        Game.Frame();
+        Assert.All(Bins(), b => Assert.True(b.ApparitionAnimator.GetCurrentAnimatorStateInfo(0).IsName("Idle_Garbage")));
+        Game.Until(() => Wastes().Length == 10, 30, 0.25f);
+        Game.Frames(5, 0.25f);
+        Assert.Equal(10, Wastes().Length);
+        Current.GameTimer.modifyTimeLeft(Current.GameTimer.timeLeft - 1);
+        Game.Until(() => Text("PhaseText") == "Remediation", 10);
+    }
+
+    [Theory]
+    [InlineData(0, "HighScore")]
+    [InlineData(500, "Felicitation")]
+    public void RemediationReplaysTheMistakesAndFelicitationSavesRankAndStatisticsThenConfigurationShows(int best, string panel)
+    {
+        var dir = ToChallenge(servers);
+        if (best > 0) PersistanceData.saveNewRank("best", best);
+        Throw();
+        var mistakes = Enumerable.Range(0, 3).Select(_ => Throw(false).waste.name).ToList();
+        Game.Until(() => Wastes().Length == 3, 10);
+        Assert.Equal("Remediation", Text("PhaseText"));
+        Assert.Equal(mistakes, Wastes().OrderBy(w => w.transform.position.x).Select(w => w.name));
+        for (int i = 0; i < 3; i++) Throw();
+        Game.Until(() => Shown(panel), 3);
+        Game.Until(() => Shown("Configuration"), 10);
+        Assert.Equal(("10", Math.Max(best, 10).ToString()), (Text("ScorePrecedentSolo"), Text("TopScoreSolo")));
+        Assert.Contains("{\"pseudo\":\"----\",\"score\":10}", File.ReadAllText(Path.Combine(dir, "ranking.txt")));
+        Assert.Contains("\"score\":10,\"max_strike\":1,\"type_end\":\"Errors\",\"nbr_waste_sorting\":4", File.ReadAllText(Directory.GetFiles(dir, "gameStatistique_*").Single()));
+        Game.Click("PlayButton");
+        Game.Frames(1);
+        Assert.Equal("Tutoriel", Text("PhaseText"));
+    }
+
+    [Fact]
+    public void RemediationReplaysAtMostFiveMistakes()
+    {
+        ToChallenge(servers);
+        Game.Until(() => Top() != null, 10);
+        Game.Frame();
+        for (int i = 0; i < 7; i++) Current.PlayerData.addAction(new ActionPlayer(Top(), Bins()[0], true));
+        Current.GameTimer.modifyTimeLeft(Current.GameTimer.timeLeft - 1);
+        Game.Until(() => Text("PhaseText") == "Remediation", 10);
+        Game.Frames(5);
+        Assert.Equal(5, Wastes().Length);
+    }
+
+    [Fact]
+    public void PauseHoldsTimerSpawnsGrabsAndAnimationsUntilResume()
+    {
+        ToChallenge(servers);
+        Game.Until(() => Top() != null, 10);
+        Game.Click("PauseButton");
+        var (chrono, count) = (Text("ChronoText"), Wastes().Length);
+        Terminal.Run($"mouse {Point(Top().transform.position)} down");
+        Game.Frames(5);
+        Assert.True(Shown("Pause"));
+        Assert.Equal((chrono, count, false, 0f), (Text("ChronoText"), Wastes().Length, Top().IsCatched, Game.Find("InGameUI").GetComponent<Animator>().speed));
+        Terminal.Run("mouse 0 0 up");
+        Game.Click("ResumeButton");
+        Game.Frames(2);
+        Assert.False(Shown("Pause"));
+        Assert.NotEqual(chrono, Text("ChronoText"));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void StopGoesBackToConfigurationAndSavesRankAndStatisticsOnlyAfterASort(bool sorted)
+    {
+        var dir = ToChallenge(servers);
+        if (sorted) Throw();
+        else Game.Until(() => Top() != null, 10);
+        Game.Click("PauseButton");
+        Game.Click("StopButton");
+        Assert.True(Shown("Configuration") && !Shown("Pause"));
+        Assert.Equal(sorted, File.ReadAllText(Path.Combine(dir, "ranking.txt")).Contains("\"score\":10"));
+        Assert.Equal(sorted, Directory.GetFiles(dir, "gameStatistique_*").Any(f => File.ReadAllText(f).Contains("\"type_end\":\"Stop\"")));
+    }
+
+    [Fact]
+    public void HoldingTwoSecondsOpensTheQuitMenuWhoseConfirmQuitsTheProgram()
+    {
+        Game.ToConfiguration(servers);
+        Terminal.Run("press QuitHold");
+        Game.Frames(1.5f);
+        Terminal.Run("release QuitHold");
+        Terminal.Run("press QuitHold");
+        Game.Frames(1.5f);
+        Assert.False(Shown("QuitMenu"));
+        Game.Frames(0.6f);
+        Assert.True(Shown("QuitMenu"));
+        Terminal.Run("release QuitHold");
+        Game.Click("QuitButton");
+        Assert.True(Shown("VerifPanel"));
+        Game.Click("CancelQuitButton");
+        Assert.False(Shown("VerifPanel") || Loop.HasQuit);
+        Game.Click("QuitButton");
+        Game.Click("ConfirmQuitButton");
+        Assert.True(Loop.HasQuit);
+    }
+
+    public void Dispose() => Game.End();
+}
