@@ -93,10 +93,14 @@ public static class Game
         Frame();
     }
 
-    // A challenge still running is stopped first, as its handlers of static events outlive the scenes.
+    // The last challenge is stopped first, as its handlers of static events outlive the scenes.
     public static void End()
     {
-        (Object.FindObjectOfType<ModeManager>()?.CurrentMode as ModeArcade)?.stop();
+        lastChallenge?.stop();
+        lastChallenge = null;
         Loop.Reset();
     }
+
+    static ModeArcade lastChallenge;
+    static Game() => ModeManager.onModeChange += mode => lastChallenge = mode as ModeArcade ?? lastChallenge;
 }
