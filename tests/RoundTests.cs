@@ -173,12 +173,13 @@ public class RoundTests : IDisposable
     }
 
     [Theory]
-    [InlineData(0, "HighScore")]
-    [InlineData(500, "Felicitation")]
-    public void RemediationReplaysTheMistakesAndFelicitationSavesRankAndStatisticsThenConfigurationShows(int best, string panel)
+    [InlineData(0, "HighScore", "")]
+    [InlineData(500, "Felicitation", "Fin de partie")]
+    public void RemediationReplaysTheMistakesAndFelicitationSavesRankAndStatisticsThenConfigurationShows(int best, string panel, string endText)
     {
         var dir = ToChallenge(servers);
         if (best > 0) PersistanceData.saveNewRank("best", best);
+        Game.Find("EndText").GetComponent<TMP_Text>().text = "";
         Throw();
         var mistakes = Enumerable.Range(0, 3).Select(_ => Throw(false).waste.name).ToList();
         Game.Until(() => Wastes().Length == 3, 10);
@@ -186,7 +187,10 @@ public class RoundTests : IDisposable
         Assert.Equal(mistakes, Wastes().OrderBy(w => w.transform.position.x).Select(w => w.name));
         for (int i = 0; i < 3; i++) Throw();
         Game.Until(() => Shown(panel), 3);
+        Assert.Equal(endText, Text("EndText"));
         Game.Until(() => Shown("Configuration"), 10);
+        Game.Frames(1);
+        Assert.Equal("Configuration", Text("PhaseText"));
         Assert.Equal(("10", Math.Max(best, 10).ToString()), (Text("ScorePrecedentSolo"), Text("TopScoreSolo")));
         Assert.Contains("{\"pseudo\":\"----\",\"score\":10}", File.ReadAllText(Path.Combine(dir, "ranking.txt")));
         Assert.Contains("\"score\":10,\"max_strike\":1,\"type_end\":\"Errors\",\"nbr_waste_sorting\":4", File.ReadAllText(Directory.GetFiles(dir, "gameStatistique_*").Single()));
