@@ -19,7 +19,8 @@ public static class DownloadSceneBuilder
         ui.checkBackground = Node("CheckPanel", t);
         ui.needInternet = Node("NeedInternetPanel", t);
         ui.verifConsigne = Node("VerifConsignePanel", t);
-        ui.ProgressCommun = Node("ProgressCommun", t);
+        ui.ProgressCommun = Add<Image>("ProgressCommun", t).gameObject; // fills over the 5 s between two polls
+        ui.ProgressCommun.AddComponent<RepeatProgressBar>();
         ui.fenetreAvertissement = Node("AvertissementWindow", t);
         ui.bugInternet = Node("BugInternetPanel", t, false);
         ui.uiScore = Node("ScoreUI", t);

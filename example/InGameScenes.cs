@@ -61,6 +61,9 @@ public static class InGameScenes
 
         Set(Add<ArrowManager>("ArrowManager"), "arrowPrefab", Catalog.Arrow);
         Add<ParticleDestroyWaste>("ParticleDestroyWaste").particlesDestruction = Catalog.ParticlesDestruction;
+        // Two combo rings of the scene, drawn by their materials: the ring with its base class and the standalone one.
+        Add<MeshRenderer>("ComboRing3D").gameObject.AddComponent<TorusCharging3D>().particles = Add<ParticleSystem>("ComboRing3DParticles");
+        Add<MeshRenderer>("ComboTorus").gameObject.AddComponent<TorusChargingScript>().particles = Add<ParticleSystem>("ComboTorusParticles").gameObject;
 
         var sound = Add<SoundManager>("SoundManager");
         sound.perdu = Clip("perdu"); sound.victoire = Clip("victoire");

@@ -39,6 +39,7 @@ public class Garbage : MonoBehaviour
 
     TMP_Text scoreText;
     Animator scoreAnimator;
+    HaloGarbage halo;
 
     [HideInInspector]
     public static event Action<Garbage, Waste> onWrongWasteEnter;
@@ -81,6 +82,8 @@ public class Garbage : MonoBehaviour
         initPosition = _myTransform.position;
         initRotation = _myTransform.rotation;
         couvercle.GetComponent<Renderer>().material.color = garbageData.Category.getColor();
+        halo = GetComponentInChildren<HaloGarbage>();
+        halo.init(garbageData.Category.getColor());
 
         affichette = _affGO.GetComponent<Renderer>();
 
@@ -167,6 +170,7 @@ public class Garbage : MonoBehaviour
         }
         feedbackAnimator.SetTrigger("valid_sort");
         startCloudParticles(GarbageData.Category.getColor());
+        halo.OnWasteSucess();
     }
 
     void playWasteError(Waste waste)

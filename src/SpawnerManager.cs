@@ -142,10 +142,15 @@ public class SpawnerManager : AutoCleanupSingleton<SpawnerManager>
 
         for (int i = 0; i < listWaste.Count;)
         {
-            Waste prefab = spawnersByPlayer[isOnePlayer ? 0 : 1].spawnersOneTime[i].spawn(listWaste[i]);
+            Spawner spawner = spawnersByPlayer[isOnePlayer ? 0 : 1].spawnersOneTime[i];
+            Waste prefab = spawner.spawn(listWaste[i]);
             prefab.transform.parent = objPool.transform;
             prefab.ShowArrow = withArrow;
             prefab.ShowArrowAtStart = withArrow;
+            if (withHalo && contourRemediation != null)
+            {
+                addDecoratorSpawnerRemediation(prefab, spawner.transform);
+            }
 
 
             //Sert a retarder pour que la seconde corroutine puisse s'initialiser

@@ -115,6 +115,21 @@ public class RoundTests : IDisposable
         Assert.Equal("+10", bin.GetComponentInChildren<TMP_Text>().text);
     }
 
+    // A waste dropped at the far edge of the vacuum above a bin falls just beyond the collector's reach; the vacuum pulls it in.
+    [Fact]
+    public void TheVacuumPullsAWasteDroppedAtItsEdgeIntoTheBin()
+    {
+        Game.ToConfiguration(servers);
+        Game.Click("PlayButton");
+        Game.Until(() => Wastes().Length == 3);
+        Game.Frames(1);
+        var (waste, bin) = (Top(), Bins()[1]);
+        waste.WasteGameData.WasteCategories.Add(bin.GarbageData.Category);
+        Drag(Point(waste.transform.position), Point(bin.transform.position + new Vector3(0, 1, 0.49f)));
+        Game.Until(() => !waste, 5);
+        Assert.Equal("+10", bin.GetComponentInChildren<TMP_Text>().text);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -158,6 +173,7 @@ public class RoundTests : IDisposable
         Throw();
         Assert.InRange(Seconds(Text("ChronoText")) - left, 15, 20);
         Assert.Equal(new Color32(238, 238, 116, 255), (Color32)Game.Find("ComboBorder").GetComponent<Image>().color);
+        Assert.All(new[] { "ComboRing3D", "ComboTorus" }, ring => Assert.Equal(new Color32(238, 238, 116, 255), (Color32)Game.Find(ring).GetComponent<MeshRenderer>().material.GetColor("_LoadedColor")));
         while (Current.PlayerData.Score < 300) Throw();
         Game.Frame();
         Assert.All(Bins(), b => Assert.True(b.ApparitionAnimator.GetCurrentAnimatorStateInfo(0).IsName("Warning_Anim_Garbage")));
@@ -185,7 +201,9 @@ public class RoundTests : IDisposable
         Game.Until(() => Wastes().Length == 3, 10);
         Assert.Equal("Remediation", Text("PhaseText"));
         Assert.Equal(mistakes, Wastes().OrderBy(w => w.transform.position.x).Select(w => w.name));
+        Assert.Equal(3, Object.FindObjectsOfType<ContourRemediation>().Length);
         for (int i = 0; i < 3; i++) Throw();
+        Assert.Empty(Object.FindObjectsOfType<ContourRemediation>());
         Game.Until(() => Shown(panel), 3);
         Assert.Equal(endText, Text("EndText"));
         Game.Until(() => Shown("Configuration"), 10);

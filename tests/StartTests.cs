@@ -33,7 +33,10 @@ public class StartTests : IDisposable
     void AssertWaitsOnAndKeepsPolling(string panel)
     {
         int posts = HardwarePosts;
-        Game.Frames(6);
+        float fill = Game.Find("ProgressCommun").GetComponent<Image>().fillAmount;
+        Game.Frames(2.5f);
+        Assert.InRange(Math.Abs(Game.Find("ProgressCommun").GetComponent<Image>().fillAmount - fill), 0.45f, 0.55f);
+        Game.Frames(3.5f);
         Assert.True(HardwarePosts > posts, "the device id is no longer posted");
         Assert.True(Shown(panel) && Shown("ProgressCommun") && !Shown("CheckPanel"));
     }
