@@ -19,13 +19,6 @@ public class HudAndRecordsTests
     static Mode CurrentMode => Object.FindObjectOfType<ModeManager>()?.CurrentMode;
     string[] Received() => Directory.GetFiles(Path.Combine(servers.Work, "received")).Select(File.ReadAllText).ToArray();
 
-    // Where a world point shows on the player camera's screen (3 m above the floor, looking down, 60 degrees field of view).
-    static string ScreenPoint(Vector3 point)
-    {
-        float half = (3 - point.y) * MathF.Tan(MathF.PI / 6);
-        return $"{(point.x / half / (16f / 9) + 1) * 960:0} {(point.z / half + 1) * 540:0}";
-    }
-
     // A waste on the belt with no other waste above or beside it, so that a press catches this one.
     static Waste SettledWaste()
     {
@@ -36,8 +29,8 @@ public class HudAndRecordsTests
 
     static void Throw(Waste waste, Garbage bin)
     {
-        string drop = ScreenPoint(bin.transform.position + Vector3.up * 0.9f);
-        Terminal.Run($"mouse {ScreenPoint(waste.transform.position)} down");
+        string drop = Game.ScreenPoint(bin.transform.position + Vector3.up * 0.9f);
+        Terminal.Run($"mouse {Game.ScreenPoint(waste.transform.position)} down");
         Game.Frames(0.2f);
         Terminal.Run($"mouse {drop} move");
         Game.Frames(0.4f);

@@ -67,20 +67,12 @@ public class RemoteAndRoomTests
     static bool Shown(string panel) => Game.Find(panel).GetComponent<CanvasGroup>().alpha == 1;
     static string Bins() => string.Join(" ", Object.FindObjectsOfType<Garbage>().OrderBy(g => g.name).Select(g => g.transform.position));
 
-    static string Point(Vector3 world)
-    {
-        var cam = Camera.main;
-        var l = Quaternion.Inverse(cam.transform.rotation) * (world - cam.transform.position);
-        float h = MathF.Tan(cam.fieldOfView * Mathf.Deg2Rad / 2);
-        return $"{(l.x / l.z / (h * cam.aspect) + 1) * 960:0} {(l.y / l.z / h + 1) * 540:0}";
-    }
-
     static Waste Grab()
     {
         Game.Until(() => Object.FindObjectOfType<Waste>() != null);
         Game.Frames(1);
         var waste = Object.FindObjectOfType<Waste>();
-        Terminal.Run($"mouse {Point(waste.transform.position)} down");
+        Terminal.Run($"mouse {Game.ScreenPoint(waste.transform.position)} down");
         Game.Frames(0.2f);
         return waste;
     }
@@ -90,9 +82,9 @@ public class RemoteAndRoomTests
     {
         var waste = Grab();
         var bin = Object.FindObjectsOfType<Garbage>().First(g => waste.WasteGameData.WasteCategories.Any(c => c.name == g.GarbageData.Category.name) == right);
-        Terminal.Run($"mouse {Point(bin.transform.position)} move");
+        Terminal.Run($"mouse {Game.ScreenPoint(bin.transform.position)} move");
         Game.Frames(0.4f);
-        Terminal.Run($"mouse {Point(bin.transform.position)} up");
+        Terminal.Run($"mouse {Game.ScreenPoint(bin.transform.position)} up");
         Game.Frames(1);
     }
 

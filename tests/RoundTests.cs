@@ -24,13 +24,6 @@ public class RoundTests : IDisposable
     static string BinPoint(Garbage bin) => $"{450 + 340 * Array.IndexOf(Bins(), bin)} 795";
     static int Seconds(string chrono) => int.Parse(chrono[..2]) * 60 + int.Parse(chrono[3..]);
 
-    // Where a world point shows on the screen (the camera 3 m above the floor looks straight down, 60° high).
-    static string Point(Vector3 p)
-    {
-        float d = (3 - p.y) * 0.57735f;
-        return $"{(p.x / d / 1.77778f + 1) * 960:0} {(p.z / d + 1) * 540:0}";
-    }
-
     static void Drag(string from, string to, bool touch = false)
     {
         var verbs = touch ? new[] { "touch 1 {0} began", "touch 1 {0} moved", "touch 1 {0} ended" } : new[] { "mouse {0} down", "mouse {0} move", "mouse {0} up" };
@@ -47,7 +40,7 @@ public class RoundTests : IDisposable
         Game.Until(() => Top() != null, 10);
         var waste = Top();
         var bin = Bins().First(g => IsRight(waste, g) == right);
-        Drag(Point(waste.transform.position), to ?? BinPoint(bin));
+        Drag(Game.ScreenPoint(waste.transform.position), to ?? BinPoint(bin));
         Game.Until(() => !waste, 5);
         return (waste, bin);
     }
@@ -108,7 +101,7 @@ public class RoundTests : IDisposable
         Game.Frames(1);
         var waste = Top();
         var bin = Bins().First(g => IsRight(waste, g));
-        Drag(Point(waste.transform.position), BinPoint(bin), touch);
+        Drag(Game.ScreenPoint(waste.transform.position), BinPoint(bin), touch);
         Assert.True(waste.IsCatched && waste.transform.position.z > 0.3f);
         Assert.Equal(!touch, GameObject.Find("Trail") != null);
         Game.Until(() => !waste, 5);
@@ -125,7 +118,7 @@ public class RoundTests : IDisposable
         Game.Frames(1);
         var (waste, bin) = (Top(), Bins()[1]);
         waste.WasteGameData.WasteCategories.Add(bin.GarbageData.Category);
-        Drag(Point(waste.transform.position), Point(bin.transform.position + new Vector3(0, 1, 0.49f)));
+        Drag(Game.ScreenPoint(waste.transform.position), Game.ScreenPoint(bin.transform.position + new Vector3(0, 1, 0.49f)));
         Game.Until(() => !waste, 5);
         Assert.Equal("+10", bin.GetComponentInChildren<TMP_Text>().text);
     }
@@ -237,7 +230,7 @@ public class RoundTests : IDisposable
         Game.Until(() => Top() != null, 10);
         Game.Click("PauseButton");
         var (chrono, count) = (Text("ChronoText"), Wastes().Length);
-        Terminal.Run($"mouse {Point(Top().transform.position)} down");
+        Terminal.Run($"mouse {Game.ScreenPoint(Top().transform.position)} down");
         Game.Frames(5);
         Assert.True(Shown("Pause"));
         Assert.Equal((chrono, count, false, 0f), (Text("ChronoText"), Wastes().Length, Top().IsCatched, Game.Find("InGameUI").GetComponent<Animator>().speed));

@@ -83,6 +83,15 @@ public static class Game
         return dir;
     }
 
+    // Where a world point shows on the main camera's 1920 x 1080 screen, as typed input gives it.
+    public static string ScreenPoint(Vector3 world)
+    {
+        var cam = Camera.main;
+        var l = Quaternion.Inverse(cam.transform.rotation) * (world - cam.transform.position);
+        float h = MathF.Tan(cam.fieldOfView * Mathf.Deg2Rad / 2);
+        return $"{(l.x / l.z / (h * cam.aspect) + 1) * 960:0} {(l.y / l.z / h + 1) * 540:0}";
+    }
+
     public static GameObject Find(string name) => GameObject.Find(name) ?? throw new Xunit.Sdk.XunitException("no object " + name);
 
     public static void Click(string name)
