@@ -66,7 +66,7 @@ public static class Catalog
         return c;
     }
 
-    // A bin standing on its spot: 0.6 m wide, 0.8 m high; a waste dropped into the vacuum above it (y 0.8-1, as wide as the spacing of the spots) is pulled into the collector (y 0.1-0.8).
+    // A bin standing on its spot: 0.6 m wide, 0.8 m high; a waste dropped into the vacuum above it (y 0.8-1, as wide as the bin and 1.2 m deep) is pulled into the collector (y 0.1-0.8).
     static Garbage MakeGarbage()
     {
         var root = Node("GarbageBin");
@@ -95,7 +95,7 @@ public static class Catalog
         Trigger(Node("Collector", t), new Vector3(0, 0.45f, 0), new Vector3(0.6f, 0.7f, 0.6f)).gameObject.AddComponent<GarbageWasteCollector>();
         var vacuum = Node("Vacuum", t);
         vacuum.transform.localPosition = new Vector3(0, 0.9f, 0);
-        Trigger(vacuum, Vector3.zero, new Vector3(0.78f, 0.2f, 1f));
+        Trigger(vacuum, Vector3.zero, new Vector3(0.6f, 0.2f, 1.2f));
         vacuum.AddComponent<ParticleSystem>();
         vacuum.AddComponent<AudioSource>().clip = new AudioClip { name = "vacuum", length = 1f };
         vacuum.AddComponent<Vacuum>();

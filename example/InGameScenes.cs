@@ -11,10 +11,11 @@ public static class InGameScenes
 {
     public static readonly string[] Names = { "InGame", "InGameUI" };
 
-    // The player scene's camera: 3 m above the floor (y = 0), looking straight down, screen up = +z, screen right = +x.
-    public static readonly Vector3 CameraPosition = new Vector3(0, 3f, 0);
+    // The player scene's camera: 6 m above the floor (y = 0), looking straight down, screen up = +z, screen right = +x;
+    // that high, a waste falling along its ray toward a bin's spot drifts at most 0.25 m off the spot above the bins.
+    public static readonly Vector3 CameraPosition = new Vector3(0, 6f, 0);
     public static readonly Vector3 CameraEulerAngles = new Vector3(90, 0, 0);
-    public const float CameraFieldOfView = 60f;
+    public const float CameraFieldOfView = 30f;
 
     // Bins stand on the floor at these spots (0.8 m high); wastes fall from the spawners onto the belt (top y = 0.5).
     public static readonly Vector3[] Spots =
@@ -50,10 +51,10 @@ public static class InGameScenes
         var lists = new SpawnersLists { spawnersOneTime = spawners, spawnersRepeat = spawners.GetRange(1, 3) };
         spawn.spawnersByPlayer = new[] { lists, lists };
 
-        // Its camera is the player scene's main camera, found at Start; a held waste hangs 2 m from it, just above the bins' vacuums;
+        // Its camera is the player scene's main camera, found at Start; a held waste hangs 4.7 m from it, above the bins' vacuums (y 1.3 or more);
         // a click catches a waste within 0.2 m of its ray, as a touch does (the wastes are 0.8 m apart).
         var rays = Add<RaycastManager>("RaycastManager");
-        Set(rays, "handDistFromCam", 2f);
+        Set(rays, "handDistFromCam", 4.7f);
         Set(rays, "radius", 0.2f);
         rays.layerMap = LayerMask.GetMask("Waste");
         rays.layerGround = LayerMask.GetMask("Ground");

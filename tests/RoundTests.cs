@@ -21,7 +21,7 @@ public class RoundTests : IDisposable
     static Waste Top() => Wastes().OrderByDescending(w => w.transform.position.y).FirstOrDefault();
     static Garbage[] Bins() => Object.FindObjectsOfType<Garbage>().OrderBy(g => g.transform.position.x).ToArray();
     static bool IsRight(Waste waste, Garbage bin) => waste.WasteGameData.WasteCategories[0].name == bin.GarbageData.Category.name;
-    static string BinPoint(Garbage bin) => $"{450 + 340 * Array.IndexOf(Bins(), bin)} 795";
+    static string BinPoint(Garbage bin) => Game.ScreenPoint(bin.transform.position);
     static int Seconds(string chrono) => int.Parse(chrono[..2]) * 60 + int.Parse(chrono[3..]);
 
     static void Drag(string from, string to, bool touch = false)
@@ -90,22 +90,44 @@ public class RoundTests : IDisposable
         Assert.Equal("Challenge", Text("PhaseText"));
     }
 
+    // Each bin in turn gets a waste dropped on its screen point (as `list` prints it): each drop is scored once, in that bin;
+    // a waste dropped between two bins enters both collectors at once and is still scored once.
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void APressCatchesAWasteThePointerDragsItAndReleaseDropsItInTheBin(bool touch)
+    public void APressCatchesAWasteThePointerDragsItAndReleaseDropsItInThatBinAlone(bool touch)
     {
-        Game.ToConfiguration(servers);
-        Game.Click("PlayButton");
-        Game.Until(() => Wastes().Length == 3);
-        Game.Frames(1);
-        var waste = Top();
-        var bin = Bins().First(g => IsRight(waste, g));
-        Drag(Game.ScreenPoint(waste.transform.position), BinPoint(bin), touch);
-        Assert.True(waste.IsCatched && waste.transform.position.z > 0.3f);
-        Assert.Equal(!touch, GameObject.Find("Trail") != null);
-        Game.Until(() => !waste, 5);
-        Assert.Equal("+10", bin.GetComponentInChildren<TMP_Text>().text);
+        var scored = new List<(Garbage, Waste)>();
+        Action<Garbage, Waste> score = (bin, waste) => scored.Add((bin, waste));
+        Garbage.onGoodWasteEnter += score;
+        Garbage.onWrongWasteEnter += score;
+        Waste Drop(Vector3 point)
+        {
+            Game.Until(() => Top() != null, 10);
+            var waste = Top();
+            scored.Clear();
+            Drag(Game.ScreenPoint(waste.transform.position), Game.ScreenPoint(point), touch);
+            Assert.True(waste.IsCatched && waste.transform.position.z > 0.3f);
+            Assert.Equal(!touch, GameObject.Find("Trail") != null);
+            Game.Until(() => !waste, 5);
+            Game.Frames(0.5f);
+            return waste;
+        }
+        try
+        {
+            Game.ToConfiguration(servers);
+            Game.Click("PlayButton");
+            Game.Until(() => Wastes().Length == 3);
+            Game.Frames(1);
+            foreach (var bin in Bins()) Assert.Equal(new[] { (bin, Drop(bin.transform.position)) }, scored);
+            Drop((Bins()[1].transform.position + Bins()[2].transform.position) / 2);
+            Assert.Single(scored);
+        }
+        finally
+        {
+            Garbage.onGoodWasteEnter -= score;
+            Garbage.onWrongWasteEnter -= score;
+        }
     }
 
     // A waste dropped at the far edge of the vacuum above a bin falls just beyond the collector's reach; the vacuum pulls it in.
@@ -118,7 +140,7 @@ public class RoundTests : IDisposable
         Game.Frames(1);
         var (waste, bin) = (Top(), Bins()[1]);
         waste.WasteGameData.WasteCategories.Add(bin.GarbageData.Category);
-        Drag(Game.ScreenPoint(waste.transform.position), Game.ScreenPoint(bin.transform.position + new Vector3(0, 1, 0.49f)));
+        Drag(Game.ScreenPoint(waste.transform.position), Game.ScreenPoint(bin.transform.position + new Vector3(0, 1, 0.55f)));
         Game.Until(() => !waste, 5);
         Assert.Equal("+10", bin.GetComponentInChildren<TMP_Text>().text);
     }

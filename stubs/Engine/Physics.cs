@@ -172,9 +172,10 @@ namespace UnityEngine
             To(p.b, p.a, phase, trig);
         }
 
+        // As in Unity, no message goes to or about a collider disabled, deactivated or destroyed earlier in the step.
         static void To(Collider self, Collider other, string phase, bool trig)
         {
-            if (!Alive(self) || other == null) return;
+            if (!Alive(self) || !Alive(other)) return;
             object arg = trig ? other : new Collision(other);
             string msg = (trig ? "OnTrigger" : "OnCollision") + phase;
             self.gameObject.SendToBehaviours(msg, arg);
