@@ -158,9 +158,8 @@ namespace UnityEngine
             var before = contacts;
             contacts = now;
             foreach (var p in now) Send(p, before.Contains(p) ? "Stay" : "Enter");
-            // Unity sends no exit for a collider disabled, deactivated or destroyed while touching.
             foreach (var p in before)
-                if (!now.Contains(p) && Alive(p.Item1) && Alive(p.Item2)) Send(p, "Exit");
+                if (!now.Contains(p)) Send(p, "Exit");
         }
 
         static bool Alive(Collider c) => c != null && c.enabled && c.gameObject.activeInHierarchy;
@@ -172,7 +171,8 @@ namespace UnityEngine
             To(p.b, p.a, phase, trig);
         }
 
-        // As in Unity, no message goes to or about a collider disabled, deactivated or destroyed earlier in the step.
+        // As in Unity, no message goes to or about a collider disabled, deactivated or destroyed earlier in the step,
+        // nor an exit for one that was so while touching.
         static void To(Collider self, Collider other, string phase, bool trig)
         {
             if (!Alive(self) || !Alive(other)) return;
