@@ -31,7 +31,7 @@ public class DisplayFPS : MonoBehaviour
     		float lastTime= Time.realtimeSinceStartup;
     		// Real time is used for the elapsed span, so the rate stays correct when
     		// Time.timeScale changes. Example: 30 frames in 0.5 s gives 60 FPS.
-    		yield return new WaitForSeconds(frequency);
+    		yield return new WaitForSecondsRealtime(frequency);
             float timeSpan = Time.realtimeSinceStartup - lastTime;
             int frameCount = Time.frameCount - lastFrameCount;
 

@@ -26,7 +26,7 @@ using System;
         currentSettings.difficulty = GameDifficulty.Difficulty.NONE;
         playerData = new PlayerData(3);
         gameTimer = new TimerUtils(90f); 
-        // Every GameData created subscribes to onPlay for its whole life.
+        // Every GameData created subscribes to onPlay until release.
         PanelConfiguration.onPlay += changeGameSettings;
         // The tablet platform always forces a single player, here and in changeGameSettings.
         if(AppManager.Instance.APPLICATION_PLATFORM == PlatformType.Tablette){
@@ -44,6 +44,15 @@ using System;
         // Applying settings resets lives to 3 and the timer to 90 s, whatever nbLives holds.
         playerData.initLife(3);
         gameTimer.initTimer(90f);
+    }
+
+    /// <summary>
+    /// Called when a new game replaces this one: it and its timer stop following the static events.
+    /// </summary>
+    public void release()
+    {
+        PanelConfiguration.onPlay -= changeGameSettings;
+        gameTimer.releaseTimer();
     }
     #endregion
 

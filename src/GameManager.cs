@@ -63,6 +63,7 @@ public class GameManager : AutoCleanupSingleton<GameManager>
         GameRoomManager.OnStopGame -= launchStopGame;
         PanelConfiguration.onPlay -= initGameData;
         NetworkManager.onStartGame -= launchGameFromNetwork;
+        currentGame?.release();
     }
 
 
@@ -70,12 +71,14 @@ public class GameManager : AutoCleanupSingleton<GameManager>
     public void initGameData(GameSettings settings)
     {
         // A new GameData replaces the previous one, so its actions are discarded.
+        currentGame?.release();
         currentGame = new GameData();
         currentGame.changeGameSettings(settings);
         currentGame.changeState(GameState.PLAY);
     }
 
     public void initGameDataBeforeDifficulty(){
+        currentGame?.release();
         currentGame = new GameData();
         currentGame.changeState(GameState.PLAY);
     }

@@ -53,9 +53,16 @@ public abstract class Mode
 
     public Mode()
     {
-        // Every Mode ever constructed keeps this handler, so each destroyed waste decrements the
-        // counter of old modes too; only the current mode reads it.
-        Waste.onWasteDestroyEvent += (waste) => wasteOnMode--;
+        // Kept until ModeManager replaces this mode and calls release; only the current mode
+        // reads the counter.
+        Waste.onWasteDestroyEvent += handleWasteDestroy;
+    }
+
+    void handleWasteDestroy(Waste waste) => wasteOnMode--;
+
+    public void release()
+    {
+        Waste.onWasteDestroyEvent -= handleWasteDestroy;
     }
 
     public abstract void play();

@@ -55,6 +55,7 @@ public class ModeManager : AutoCleanupSingleton<ModeManager>
         GameManager.onStopGame -= handleStopGame;
         NetworkManager.onNextMode -= handleNextMode;
         Mode.onModeIsFinish -= handleModeFinish;
+        currentMode?.release();
     }
 
     //Event handle
@@ -108,6 +109,7 @@ public class ModeManager : AutoCleanupSingleton<ModeManager>
     /// </summary>
     public void setMode(Mode newMode)
     { 
+        currentMode?.release();
         currentMode = newMode;
         currentMode.init();
         changedMode(currentMode);

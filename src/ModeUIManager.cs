@@ -61,8 +61,7 @@ public class ModeUIManager : AutoCleanupSingleton<ModeUIManager>
 
     private void Awake()
     {
-        // A second instance removes only this component; the rest of Awake still runs and
-        // subscribes.
+        // A second instance removes only this component and stops here.
         if (Instance == null)
         {
             Instance = this;
@@ -71,6 +70,7 @@ public class ModeUIManager : AutoCleanupSingleton<ModeUIManager>
         {
             Debug.LogError("Many instances of <" + ToString() + "> : destroying on " + name, gameObject);
             DestroyImmediate(this);
+            return;
         }
         // Panels that selectPanel toggles; blackFade is not in the list, so it is never hidden by
         // it.

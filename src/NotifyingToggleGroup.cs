@@ -27,7 +27,7 @@ public class NotifyingToggleGroup : ToggleGroup
 
     protected override void Awake()
     {
-        base.Start();
+        base.Awake();
 
         // Toggles are gathered once, so toggles added at runtime get no listener and are not
         // counted.

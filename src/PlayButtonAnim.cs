@@ -11,7 +11,9 @@ public class PlayButtonAnim : UIAnim
     }
     public override void Reset()
     {
-        // Restores the full scale right away, since Trigger leaves the button at zero.
+        // Stops a running shrink and restores the full scale right away, since Trigger leaves the
+        // button at zero.
+        DOTween.Kill(GetComponent<RectTransform>());
         GetComponent<RectTransform>().localScale = Vector3.one;
     }
 

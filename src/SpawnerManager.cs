@@ -42,6 +42,7 @@ public class SpawnerManager : AutoCleanupSingleton<SpawnerManager>
         Waste.onWasteSpawnEvent += addToWastesInScene;
         Waste.onWasteDestroyEvent += handleRemoveWasteInScene;
         Mode.onModeIsFinish += endModeArcarde;
+        PanelConfiguration.onPlay += initPickListForGame;
 
         firstItemsIndex = 1;
         maxWastesInGame = 10;
@@ -61,6 +62,9 @@ public class SpawnerManager : AutoCleanupSingleton<SpawnerManager>
         Ground.onWasteEnterGroundEvent -= addPriority;
         Waste.onWasteSpawnEvent -= addToWastesInScene;
         Waste.onWasteDestroyEvent -= handleRemoveWasteInScene;
+        Mode.onModeIsFinish -= endModeArcarde;
+        PanelConfiguration.onPlay -= initPickListForGame;
+        UnsuscribeExceptionSpawn();
     }
 
     /// <summary>
@@ -401,7 +405,7 @@ public class SpawnerManager : AutoCleanupSingleton<SpawnerManager>
     public void changeConstantTooltip(bool value)
     {
 
-        if (spawnersByPlayer[isOnePlayer ? 0 : 1].spawnersOneTime.Count == 0)
+        if (spawnersByPlayer[isOnePlayer ? 0 : 1].spawnersOneTime.Count == 0 && spawnersByPlayer[isOnePlayer ? 0 : 1].spawnersRepeat.Count == 0)
         {
             return;
         }

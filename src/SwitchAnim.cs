@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Drives the switch's "ON" animator flag and, when a key is set, saves the toggle state to
-/// PlayerPrefs as 1 or 0.
+/// Drives the switch's "ON" animator flag and, when a key is set (not empty), saves the toggle
+/// state to PlayerPrefs as 1 or 0.
 /// </summary>
 public class SwitchAnim : MonoBehaviour
 {
@@ -15,7 +15,7 @@ public class SwitchAnim : MonoBehaviour
     void Start()
     {
         switchAnim = GetComponent<Animator>();
-        if (keyName != null)
+        if (!string.IsNullOrEmpty(keyName))
         {
             // Missing keys read as 0, so the switch starts off.
             int res = PlayerPrefs.GetInt(keyName, 0);
@@ -29,7 +29,7 @@ public class SwitchAnim : MonoBehaviour
         {
             switchAnim.SetBool("ON", value);
         }
-        if (keyName != null)
+        if (!string.IsNullOrEmpty(keyName))
         {
             // Saved at every change. When Start restores the toggle, the value written back is the
             // one just read.

@@ -17,22 +17,36 @@ public class TimerUtils
     {
         // The pause state follows the game's pause event, and updateTimer adds no elapsed time
         // while it is set.
-        GameManager.onPauseGame += (GameData) =>
-        {
-            isTimerPause = GameData.isPause();
-        };
+        GameManager.onPauseGame += handlePauseGame;
 
         // Every change to the checkpoint strike adds 20 seconds to the total.
-        StrikeData.onCheckPointStrikeChange += (strikeData) =>
-        {
-            increaseTimer(20);
-        };
+        StrikeData.onCheckPointStrikeChange += handleCheckPointStrikeChange;
 
         timeSpawn = 0;
         totalTime = nbSecondes;
         timerChanged(this);
         // Sends the starting display to the room, so 90 seconds is sent as "01:30".
         RoomManager<GameRoomState>.NetSend("playerTimer", getDigital());
+    }
+
+    private void handlePauseGame(GameData gameData)
+    {
+        isTimerPause = gameData.isPause();
+    }
+
+    private void handleCheckPointStrikeChange(StrikeData strikeData)
+    {
+        increaseTimer(20);
+    }
+
+    /// <summary>
+    /// Called when the game that owns this timer is replaced: the timer stops following the
+    /// events, so it no longer sends its time to the room.
+    /// </summary>
+    public void releaseTimer()
+    {
+        GameManager.onPauseGame -= handlePauseGame;
+        StrikeData.onCheckPointStrikeChange -= handleCheckPointStrikeChange;
     }
 
     /// <summary>

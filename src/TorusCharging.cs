@@ -36,10 +36,14 @@ public abstract class TorusCharging : MonoBehaviour
     }
 
     /// <summary>
-    /// Restarts the lerp from actualProgression, which only advances once a previous lerp finishes.
+    /// Restarts the lerp from the value drawn so far, so a lerp still running goes on from there.
     /// </summary>
     private void handleStrikeChange(StrikeData strikeData)
     {
+        if (isCharging)
+        {
+            actualProgression = Mathf.Lerp(actualProgression, progressionToReach, time / lerpDuration);
+        }
         isCharging = true;
         progressionToReach = strikeData.ToProgression;
         time = 0;
@@ -47,7 +51,7 @@ public abstract class TorusCharging : MonoBehaviour
 
     /// <summary>
     /// The final frame before the else may not reach the target exactly; the else snaps the stored
-    /// value but does not redraw.
+    /// value and draws it.
     /// </summary>
     void Update()
     {
@@ -60,6 +64,7 @@ public abstract class TorusCharging : MonoBehaviour
             else
             {
                 actualProgression = progressionToReach;
+                setProgression(actualProgression);
                 isCharging = false;
             }   
         }

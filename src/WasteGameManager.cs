@@ -27,9 +27,19 @@ public class WasteGameManager : AutoCleanupSingleton<WasteGameManager>
         for (int i = 0; i < GameConfigFileSingleton.Instance.WastesData.Count; i++)
         {
             JSONObject diff = GameConfigFileSingleton.Instance.WastesData[i].GetField("difficulties");
-            wastesListDifficulty[0].Item2.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str); //Y'a qu'une difficulty par waste dans le .json donc pas de check nécessaire
-            wastesListDifficulty[1].Item2.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str);
-            wastesListDifficulty[2].Item2.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str);
+            // Each waste goes into the list of each difficulty its data names.
+            if (diff.HasField("easy"))
+            {
+                wastesListDifficulty[0].Item2.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str);
+            }
+            if (diff.HasField("medium"))
+            {
+                wastesListDifficulty[1].Item2.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str);
+            }
+            if (diff.HasField("hard"))
+            {
+                wastesListDifficulty[2].Item2.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str);
+            }
         }
     }
 

@@ -126,6 +126,21 @@ public class HudAndRecordsTests
         Game.End();
     }
 
+    // A switch whose key is left unset (Unity serializes it as "") neither reads nor saves a setting.
+    [Fact]
+    public void ASwitchWithNoKeyKeepsNoSetting()
+    {
+        Game.Start(servers);
+        var toggle = new GameObject("KeylessSwitch").AddComponent<Toggle>();
+        var keyless = toggle.gameObject.AddComponent<SwitchAnim>();
+        Host.Set(keyless, "keyName", "");
+        toggle.onValueChanged.AddListener(keyless.Anim);
+        Game.Frame();
+        Game.Click("KeylessSwitch");
+        Assert.False(PlayerPrefs.HasKey(""));
+        Game.End();
+    }
+
     [Fact]
     public void ChallengeHudFollowsSortsLivesAndTime()
     {

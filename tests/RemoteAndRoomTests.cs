@@ -211,6 +211,8 @@ public class RemoteAndRoomTests
             "\"isRightAction\":false}", "playerScore ", "playerChangeStrike 1", "playerChangeCheckpoint {", "playerLife {\"first\":2,", "garbages [{\"isVisible\"" })
             Wait(() => Rooms.Any(l => l.Contains(sent)));
         Wait(() => new[] { "add table-demo-01", "mode Challenge", "timer", "difficulty 2", "score", "strike 1", "lives 2" }.All(seen.Contains));
+        // The timer of the game that the remote start replaced is silent: it would add 20 s to its 90 s at the new game's first stage.
+        Assert.DoesNotContain(Rooms, l => l.Contains("playerTimer \"01:50\""));
         GameRoomManager.OnPlayerAdd -= added; GameRoomManager.OnPlayerModeChange -= mode; GameRoomManager.OnPlayerTimerChange -= timer;
         GameRoomManager.OnPlayerDifficultyChange -= difficulty; GameRoomManager.OnPlayerLivesChange -= lives; GameRoomManager.OnPlayerScoreChange -= score;
         GameRoomManager.OnPlayerCheckpointChange -= strike;

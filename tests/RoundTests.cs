@@ -71,6 +71,9 @@ public class RoundTests : IDisposable
         Assert.Equal("∞", Text("LivesText"));
         Assert.True(Shown("GameOverlay") && !Shown("Configuration"));
         for (int i = 1; i <= 4; i++) Assert.Equal(Game.Find("Spot" + i).transform.position, Game.Find("Garbage" + i).transform.position);
+        // The demo config gives the hard difficulty to this waste alone.
+        Game.Until(() => Wastes().Length == 3);
+        Assert.All(Wastes(), w => Assert.Equal("trognon_pomme", w.WasteData.WasteID));
     }
 
     [Fact]
