@@ -164,8 +164,8 @@ public abstract class AddressableAbstract<T> : MonoBehaviour where T : MonoBehav
 
     protected virtual void Awake()
     {
-        // A second object is destroyed once an instance has already been resolved.
-        if (_instance != null)
+        // A second object is destroyed once another instance has already been resolved.
+        if (_instance != null && _instance != this)
         {
             Destroy(gameObject);
         }
@@ -299,6 +299,7 @@ public abstract class AddressableAbstract<T> : MonoBehaviour where T : MonoBehav
                 // Progress is sent before i is increased: with 4 locations it reports 0, 25, 50,
                 // 75, then 100 after the loop.
                 progressDownload(i * 100 / assetLocations.Count);
+                Addressables.Release(downloadDependencies);
             }
             else
             {
@@ -306,6 +307,7 @@ public abstract class AddressableAbstract<T> : MonoBehaviour where T : MonoBehav
                 // so load does not start.
                 downloadFail = true;
                 errorDownload();
+                Addressables.Release(downloadDependencies);
                 break;
             }
             i++;

@@ -18,6 +18,7 @@ public static class AddressableHelper
         // Appends to the caller's list without clearing it first.
         foreach (var location in await handle.Task)
             loadedLocations.Add(location);
+        Addressables.Release(handle);
     }
 
 

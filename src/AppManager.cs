@@ -29,7 +29,7 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
     private bool _checkGameConfigReady;
     /// <summary>
     /// Only a change of value acts. Turning it on subscribes a handler that runs checkGameConfigOk
-    /// whenever the "DownloadManager" scene finishes loading.
+    /// whenever the "DownloadManager" scene finishes loading; turning it off removes it.
     /// </summary>
     private bool checkGameConfigReady
     {
@@ -40,13 +40,11 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
             {
                 if (value)
                 {
-                    SceneManager.OnSceneLoaded += new Action<string>((sceneName) =>
-                    {
-                        if (sceneName.Equals("DownloadManager"))
-                        {
-                            checkGameConfigOk();
-                        }
-                    });
+                    SceneManager.OnSceneLoaded += downloadManagerLoaded;
+                }
+                else
+                {
+                    SceneManager.OnSceneLoaded -= downloadManagerLoaded;
                 }
                 _checkGameConfigReady = value;
 
@@ -103,6 +101,22 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
             onAppIsReady();
         }
     }
+    private void downloadManagerLoaded(string sceneName)
+    {
+        if (sceneName.Equals("DownloadManager"))
+        {
+            checkGameConfigOk();
+        }
+    }
+
+    // Named so that OnDestroy removes the very handlers that Start adds.
+    private void associateTierChecked() { checkAssociateTier = true; }
+    private void gameConfigChecked() { checkAssociateTier = true; checkGameConfigReady = true; }
+    private void wasteFileChecked() { checkWasteFile = true; }
+    private void affichettesChecked() { checkAffichettes = true; }
+    private void scenesLoaded() { checkScenesLoad = true; }
+    private void garbagesLoaded() { checkGarbagesLoad = true; }
+    private void wastesLoaded() { checkWastesLoad = true; }
     #region Start / OnDestroy / Awake
 
     private void Awake()
@@ -128,14 +142,14 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
   
         // Reaching a later stage marks the earlier ones as passed. Needing a config means
         // association is done, and needing posters means both association and config are done.
-        onNeedGameConfig += () => { checkAssociateTier = true; };
-        onNeedDownloadAffichette += () => { checkAssociateTier = true; checkGameConfigReady = true; };
-        WasteManager.onWastesFileChecked += () => checkWasteFile = true;
-        GarbageManager.onDownloadedAffichette += () => checkAffichettes = true;
+        onNeedGameConfig += associateTierChecked;
+        onNeedDownloadAffichette += gameConfigChecked;
+        WasteManager.onWastesFileChecked += wasteFileChecked;
+        GarbageManager.onDownloadedAffichette += affichettesChecked;
 
-        AddressableAbstract<SceneManager>.onLoaded += () => checkScenesLoad = true;
-        AddressableAbstract<GarbageManager>.onLoaded += () => checkGarbagesLoad = true;
-        AddressableAbstract<WasteManager>.onLoaded += () => checkWastesLoad = true;
+        AddressableAbstract<SceneManager>.onLoaded += scenesLoaded;
+        AddressableAbstract<GarbageManager>.onLoaded += garbagesLoaded;
+        AddressableAbstract<WasteManager>.onLoaded += wastesLoaded;
 
         AddressableAbstract<WasteManager>.onErrorDownload += () => Debug.LogError("Impossible de télécharger les wastes assets");
         AddressableAbstract<SceneManager>.onErrorDownload += () => Debug.LogError("Impossible de télécharger les scenes assets");
@@ -160,18 +174,19 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
 
     private void OnDestroy()
     {
-        AddressableAbstract<WasteManager>.onLoaded -= () => checkWastesLoad = true;
-        AddressableAbstract<SceneManager>.onLoaded -= () => checkScenesLoad = true;
-        AddressableAbstract<GarbageManager>.onLoaded -= () => checkGarbagesLoad = true;
+        Application.lowMemory -= HandleAppLowMemory;
+        Application.quitting -= HandleApplicationQuit;
 
-        onNeedGameConfig -= () => { checkAssociateTier = true; };
-        onNeedDownloadAffichette -= () => { checkAssociateTier = true; checkGameConfigReady = true; };
-        WasteManager.onWastesFileChecked -= () => checkWasteFile = true;
-        GarbageManager.onDownloadedAffichette -= () => checkAffichettes = true;
-        // New lambdas remove nothing: the handlers that act through this instance are removed by their target.
+        AddressableAbstract<WasteManager>.onLoaded -= wastesLoaded;
+        AddressableAbstract<SceneManager>.onLoaded -= scenesLoaded;
+        AddressableAbstract<GarbageManager>.onLoaded -= garbagesLoaded;
+
+        onNeedGameConfig -= associateTierChecked;
+        onNeedDownloadAffichette -= gameConfigChecked;
+        WasteManager.onWastesFileChecked -= wasteFileChecked;
+        GarbageManager.onDownloadedAffichette -= affichettesChecked;
         DownloadUIManager.onClickCleanApp -= cleanApplication;
-        foreach (Action<string> d in SceneManager.OnSceneLoaded?.GetInvocationList() ?? new Delegate[0]) if (d.Target == this) SceneManager.OnSceneLoaded -= d;
-        foreach (Action d in onNeedDownloadAffichette?.GetInvocationList() ?? new Delegate[0]) if (d.Target == this) onNeedDownloadAffichette -= d;
+        SceneManager.OnSceneLoaded -= downloadManagerLoaded;
     }
 
     public void launchCheckAppReady()
@@ -204,6 +219,7 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
         checkWastesLoad = false;
         checkGarbagesLoad = false;
         checkScenesLoad = false;
+        checkAffichettes = false;
     }
 
 
@@ -286,7 +302,7 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
 
     /// <summary>
     /// A stored config lets the app run offline unless the month-long lock has expired. With no
-    /// stored file, this path starts no new poll.
+    /// stored file, the poll goes on until the web service answers.
     /// </summary>
     private void HandleErrorGameConfig(string error)
     {
@@ -308,6 +324,7 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
         else
         {
             Debug.LogError("Aucune configuration pour pouvoir lancer l'application en mode hors ligne - veuillez vous connecter à internet.");
+            gameConfigCoroutine = StartCoroutine(checkGameConfig());
         }
     }
 

@@ -26,9 +26,9 @@ public class AutoCleanupSingleton<T> : MonoBehaviour where T : MonoBehaviour
 
     void Awake()
     {
-        // An object whose Awake runs after _instance is set is destroyed along with its
-        // GameObject.
-        if (_instance != null)
+        // An object whose Awake runs after _instance is set to another object is destroyed along
+        // with its GameObject.
+        if (_instance != null && _instance != this)
             Destroy(this.gameObject);
     }
 }

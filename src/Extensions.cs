@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -117,9 +118,8 @@ public static class Extensions
     public static string parseForNet(this Color c)
     {
         StringBuilder str = new StringBuilder();
-        // Append(float) formats with the current culture, so the decimal separator follows the
-        // device locale.
-        str.Append(c.r).Append(",").Append(c.g).Append(",").Append(c.b).Append(",").Append(c.a);
+        // Written with a dot whatever the device locale, so the comma only separates the channels.
+        str.AppendFormat(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", c.r, c.g, c.b, c.a);
         return str.ToString();
     }
 

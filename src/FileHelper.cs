@@ -54,6 +54,8 @@ public static class FileHelper
         if (File.Exists(filePath))
         {
             byte[] fileData = File.ReadAllBytes(filePath);
+            // The blank texture is released before a new one takes its place.
+            Object.Destroy(tex);
             tex = new Texture2D(2, 2);
             tex.LoadImage(fileData);
             // Every loaded image is passed on with a target of 512x512, whatever its source size.

@@ -21,9 +21,8 @@ public class GameStatsManager : AutoCleanupSingleton<GameStatsManager> {
         // straight away; it does not wait for that upload to finish.
         if (coroutineSendPost == null)
         {
-            // This check uses a substring match on the whole path, while the routine lists files
-            // with the prefix followed by "*.json".
-            if (Directory.EnumerateFiles(PathHelper.GetPath("")).Any(f => f.Contains(PersistanceData.PREFIX_GAMESTAT)))
+            // The same files as the routine lists, so the routine always has one to post.
+            if (Directory.EnumerateFiles(PathHelper.GetPath(""), PersistanceData.PREFIX_GAMESTAT + "*.json").Any())
             {
                 coroutineSendPost = StartCoroutine(sendGameStatisticFilesRoutine(callback, timeout));
                 return;
@@ -62,12 +61,14 @@ public class GameStatsManager : AutoCleanupSingleton<GameStatsManager> {
                     },
                     error =>
                     {
-                        // Stopping here ends the batch, so the remaining files and the final
-                        // callback are skipped.
+                        // Stopping here ends the batch, so the remaining files are skipped; the
+                        // next call may upload again, and the callback still runs.
                         if (coroutineSendPost != null)
                         {
                             StopCoroutine(coroutineSendPost);
+                            coroutineSendPost = null;
                         }
+                        callback?.Invoke();
                     }, timeout
                 )
             );

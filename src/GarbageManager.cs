@@ -78,6 +78,13 @@ public class GarbageManager: AddressableAbstract<GarbageManager>
         }
 
         JSONObject affichetteDownloadList = GameConfigFileSingleton.Instance.AffichetteDownloadData;
+        // The event fires once every started download has ended, saved or failed.
+        int downloading = 0;
+        Action<string> downloadEnded = (error) =>
+        {
+            if (error != null) Debug.LogError(error);
+            if (--downloading == 0) affichetteDownloaded();
+        };
         for (int i = 0; i < affichetteDownloadList.Count; i++)
         {
             string folder = FOLDER_AFFICHETTE  + "/";
@@ -88,13 +95,16 @@ public class GarbageManager: AddressableAbstract<GarbageManager>
             // deleteAffichettes clears the folder.
             if (!System.IO.File.Exists(fullPath))
             {
+                downloading++;
                 StartCoroutine(HttpHelper.getTexture2DFromWeb(NetworkFileSingleton.Instance.Host + "/upload/", urlPath, folder, (texture)=> {
-                }));
+                    downloadEnded(null);
+                }, downloadEnded));
             }
         }
-        // This fires once the downloads have started, not when they finish, so listeners can run
-        // before the files are on disk.
-        affichetteDownloaded();
+        if (downloading == 0)
+        {
+            affichetteDownloaded();
+        }
     }
 
     public string getUrlFromNameAffichette(string name_affichette)

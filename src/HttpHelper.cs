@@ -101,14 +101,16 @@ public static class HttpHelper
         
         var path = $"{PathHelper.GetPath(pathDownload)}/{fileName}";
 
-        // The body is streamed straight to path, and callbackData receives that path rather than
-        // the content.
-        www.downloadHandler = (DownloadHandler) new DownloadHandlerFile(path);
+        // The body is streamed to a side file that replaces path only on success, so an error
+        // answer leaves a file saved before as it was. callbackData receives that path rather
+        // than the content.
+        www.downloadHandler = (DownloadHandler) new DownloadHandlerFile(path + ".part");
 
         yield return www.SendWebRequest();
 
         if (www.result == UnityWebRequest.Result.ConnectionError || www.result == UnityWebRequest.Result.ProtocolError)
         {
+            File.Delete(path + ".part");
             if (callbackError != null)
                 callbackError(www.error);
             else
@@ -116,6 +118,8 @@ public static class HttpHelper
         }
         else
         {
+            File.Delete(path);
+            File.Move(path + ".part", path);
             callbackData?.Invoke(path);
         }
 

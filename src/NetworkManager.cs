@@ -18,9 +18,7 @@ public class NetworkManager : WebSocketUtils
         SocketIOComponent.connectedSocket += connectWebSocket;
         SocketIOComponent.disconnected += disconnectWebSocket;
         NetworkManagerConfiguration.onSendSocketIO += sendActualisation;
-        // An anonymous handler cannot be removed later, because the one in OnDestroy is a
-        // different delegate.
-        GameManager.onStopGame += delegate (GameData e) { actualPause = false; };
+        GameManager.onStopGame += resetPause;
 
         // Needs an object named "WebSocketIO" with a SocketIOComponent in a loaded scene.
         socket = GameObject.Find("WebSocketIO").GetComponent<SocketIOComponent>();
@@ -33,7 +31,12 @@ public class NetworkManager : WebSocketUtils
         SocketIOComponent.connectedSocket -= connectWebSocket;
         SocketIOComponent.disconnected -= disconnectWebSocket;
         NetworkManagerConfiguration.onSendSocketIO -= sendActualisation;
-        GameManager.onStopGame -= delegate (GameData e) { actualPause = false; };
+        GameManager.onStopGame -= resetPause;
+    }
+
+    private void resetPause(GameData e)
+    {
+        actualPause = false;
     }
 
     #region Actions

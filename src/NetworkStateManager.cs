@@ -79,5 +79,6 @@ public class NetworkStateManager : AutoCleanupSingleton<NetworkStateManager>
         {
             action(true);
         }
+        www.Dispose();
     }
 }

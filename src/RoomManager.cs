@@ -34,18 +34,17 @@ public abstract class RoomManager<T> : MonoBehaviour where T : Schema {
     }
 
     /// <summary>
-    /// room.Id is read before the null check below, so passing null throws instead of reaching the
-    /// else branch.
+    /// A null room keeps the last ids for a reconnect and sets the disconnected state.
     /// </summary>
     public void setRoom(ColyseusRoom<T> newRoom) {
+        // Removed from a room that gets replaced here, and in OnDestroy.
+        if (room != null) room.OnLeave -= OnLeaveRoom;
         room                    = newRoom;
-        _currentRoomId          = room.Id;
-        _currentRoomSessionId   = room.SessionId;
-
-        // Unsubscribed in OnDestroy; it is never removed from a room that gets replaced.
-        room.OnLeave += OnLeaveRoom;
 
         if (room != null) {
+            _currentRoomId          = room.Id;
+            _currentRoomSessionId   = room.SessionId;
+            room.OnLeave += OnLeaveRoom;
             registerForEvents();
             isConnected = true;
         }

@@ -27,8 +27,8 @@ public class WasteManager : AddressableAbstract<WasteManager>
     public override void checkReady()
     {
 
-        // With no local file the list is fetched from the server and loaded in the callback, so
-        // the asset loading below can start before wastesDataListInDB is filled.
+        // With no local file the list is fetched from the server and loaded in the callback; load
+        // waits for wastesDataListInDB to be filled.
         if (!WastesFileSingleton.Instance.fileExist())
         {
             getWasteDataList();
@@ -43,6 +43,7 @@ public class WasteManager : AddressableAbstract<WasteManager>
     }
     public override IEnumerator load()
     {
+        yield return new WaitUntil(() => wastesDataListInDB.Count > 0);
         for (int i = 0; i < assetLocations.Count; i++)
         {
 
@@ -148,11 +149,16 @@ public class WasteManager : AddressableAbstract<WasteManager>
             },
             (error) =>
             {
-                // If the request fails and no file exists, nothing is loaded and
-                // onWastesFileChecked is never raised.
+                // If the request fails and no file exists, nothing is loaded and the download
+                // error is raised, as for the assets.
+                Debug.LogError(error);
                 if (WastesFileSingleton.Instance.fileExist())
                 {
                     loadWastesDataList(WastesFileSingleton.Instance.WastesDataJson.ToString());
+                }
+                else
+                {
+                    errorDownload();
                 }
             }));
     }

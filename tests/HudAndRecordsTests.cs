@@ -75,8 +75,11 @@ public class HudAndRecordsTests
         Game.End();
     }
 
-    [Fact]
-    public void StatisticsAndLogsStayOnTheDeviceWhenTheWebServiceIsUnreachable()
+    // Kept while the web service is unreachable; at quit, posted if it is back, else kept as the app quits.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void StatisticsAndLogsStayOnTheDeviceWhenTheWebServiceIsUnreachable(bool backAtQuit)
     {
         var dir = Game.Setup(servers, online: false);
         string statistics = Path.Combine(dir, PersistanceData.PREFIX_GAMESTAT + "InGame_01-01-2024.json"), logs = Path.Combine(dir, "logs.json");
@@ -85,6 +88,12 @@ public class HudAndRecordsTests
         Host.Start();
         Game.Frames(3);
         Assert.True(File.Exists(statistics) && File.Exists(logs));
+        using (backAtQuit ? Game.WebServiceBack(servers) : null)
+        {
+            Object.FindObjectOfType<AppManager>().QuitApplication();
+            Game.Until(() => Loop.HasQuit, 10);
+        }
+        Assert.Equal(!backAtQuit, File.Exists(statistics));
         Game.End();
     }
 

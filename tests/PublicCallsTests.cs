@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -77,13 +78,21 @@ public class PublicCallsTests
         "length" => $"{Length()}",
         "clamp" => $"{new Color(2, 2, 2, 0.5f).clamp(Color.black, Color.white)} {new Color(2, 0, 2, 0.5f).clamp(Color.black, Color.white)}",
         "alpha" => $"{Color.white.setAlpha(0.5f)} {Alpha()}",
-        "net" => new Color(1, 0.5f, 0, 1).parseForNet(),
+        "net" => WithDecimalComma(() => new Color(1, 0.5f, 0, 1).parseForNet()),
         "map" => $"{5f.Map(0, 10, 0, 100)}",
         "color" => HelperDebug.getColor("1,0.5,x,1", ',').ToString(),
         "print" => Printed(),
         "labels" => Awaited(Labels),
         _ => Awaited(async () => string.Join(" ", (await AddressableHelper.GetAllAssetsInFolderAsync<GameObject>("bouteille", null)).Select(g => g.name))),
     };
+
+    // As on a device whose locale writes decimals with a comma.
+    static string WithDecimalComma(Func<string> call)
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+        try { return call(); } finally { CultureInfo.CurrentCulture = culture; }
+    }
 
     static int Local(int hour, int minute) => (int)new DateTimeOffset(new DateTime(1970, 1, 1, hour, minute, 0, DateTimeKind.Local)).ToUnixTimeSeconds();
 
@@ -156,6 +165,22 @@ public class PublicCallsTests
         Loop.Post(() => task = start());
         SpinWait.SpinUntil(() => { Game.Frame(); return task?.IsCompleted == true; }, 5000);
         return task.Result;
+    }
+
+    // A file download saves the file; an error answer later leaves that file as it was.
+    [Fact]
+    public void FileDownloadKeepsTheSavedFileWhenTheServerAnswersAnError()
+    {
+        Game.Setup(servers);
+        Image runner = null;
+        USM.BuildIn("Downloads", () => runner = Host.Add<Image>("Runner"));
+        string saved = null, error = null, url = Host.Setting("Host");
+        InFrame(() => runner.StartCoroutine(HttpHelper.getFileFromWeb(url + "/upload", "affiche_verre.png", "posters", path => saved = path)));
+        Game.Until(() => saved != null, 5);
+        InFrame(() => runner.StartCoroutine(HttpHelper.getFileFromWeb(url + "/nowhere", "affiche_verre.png", "posters", null, e => error = e)));
+        Game.Until(() => error != null, 5);
+        Assert.Equal(File.ReadAllBytes(Png), File.ReadAllBytes(saved));
+        Game.End();
     }
 
     static UnityEvent Event(UnityAction action)

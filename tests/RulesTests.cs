@@ -5,6 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 using Difficulty = GameDifficulty.Difficulty;
+using USM = UnityEngine.SceneManagement.SceneManager;
 
 [Collection("engine")]
 public class RulesTests
@@ -16,6 +17,31 @@ public class RulesTests
     static void EndDestroying(params Component[] strays)
     {
         foreach (var stray in strays) Object.DestroyImmediate(stray.gameObject);
+        Game.End();
+    }
+
+    // A component of the scene that asks for two managers in its Awake, before theirs has run.
+    class EarlyReader : MonoBehaviour
+    {
+        void Awake() { _ = NetworkStateManager.Instance; _ = WasteManager.Instance; }
+    }
+
+    [Fact]
+    public void ManagersAskedForBeforeTheirAwakeStayTheInstance()
+    {
+        Game.Setup(servers);
+        NetworkStateManager network = null;
+        WasteManager wastes = null;
+        USM.BuildIn("Managers", () =>
+        {
+            Host.Add<EarlyReader>("Reader");
+            network = Host.Add<NetworkStateManager>("NetworkStateManager");
+            wastes = Host.Add<WasteManager>("WasteManager");
+        });
+        Game.Frame();
+        Assert.True(network != null && wastes != null);
+        Assert.Same(network, NetworkStateManager.Instance);
+        Assert.Same(wastes, WasteManager.Instance);
         Game.End();
     }
 

@@ -75,6 +75,8 @@ public class StartTests : IDisposable
         Game.Until(() => Shown("CheckPanel"));
         Assert.True(Shown("WifiOn") && !Shown("WifiOff"));
         var boxes = Object.FindObjectOfType<CheckboxManagerUI>();
+        Game.Until(() => boxes.affichettesCheckbox.sprite == boxes.valideSprite);
+        Assert.Equal(4, Directory.GetFiles(Path.Combine(dir, "AffichettesPNG"), "*.png").Length);
         Game.Until(() => new[] { boxes.wasteCheckbox, boxes.garbageCheckbox, boxes.sceneCheckbox, boxes.configurationCheckbox, boxes.affichettesCheckbox }.All(b => b.sprite == boxes.valideSprite));
         int posts = HardwarePosts;
         Game.Until(() => InGame);
@@ -82,7 +84,6 @@ public class StartTests : IDisposable
         Assert.Equal(posts, HardwarePosts);
         Assert.False(USM.GetSceneByName(Host.DownloadScene).isLoaded);
         Assert.Equal("Table de tri démo", (string)JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "gameConfig.json")))["name"]);
-        Assert.Equal(4, Directory.GetFiles(Path.Combine(dir, "AffichettesPNG"), "*.png").Length);
         Assert.True(File.Exists(Path.Combine(dir, "wastes.json")));
         Assert.Superset(Catalog.WasteIds.ToHashSet(), File.ReadAllLines(Path.Combine(dir, "UnityCache", "downloaded.txt")).ToHashSet());
         int connected = PlayerPrefs.GetInt("lastConnexion");
@@ -130,6 +131,17 @@ public class StartTests : IDisposable
         Game.Until(() => Text("CodeAppareilText") is string code && code != "Load");
         Assert.Equal(servers.Web.Lines.Single(l => l.StartsWith($"new device {device}:")).Split(' ').Last(), Text("CodeAppareilText"));
         AssertWaitsOnAndKeepsPolling("NeedCodePanel");
+    }
+
+    // A first start with the web service unreachable keeps posting the device id: once it answers, the pairing code shows.
+    [Fact]
+    public void FirstStartOfflineKeepsPollingUntilTheWebServiceAnswers()
+    {
+        Game.Start(servers, "table-new-" + Guid.NewGuid().ToString("N")[..8], online: false);
+        Game.Frames(8);
+        Assert.Equal("Load", Text("CodeAppareilText"));
+        using var back = Game.WebServiceBack(servers);
+        Game.Until(() => Text("CodeAppareilText") != "Load", 30);
     }
 
     // An associated device without a config shows the config panel and keeps posting its id.
@@ -185,6 +197,18 @@ public class StartTests : IDisposable
         });
         Game.Until(() => InGame);
         Assert.Equal(Catalog.WasteIds.SkipLast(1).Order(), Object.FindObjectOfType<WasteManager>().WastesPrefabs.Keys.Order());
+    }
+
+    // Waste bundles already on the device but no waste list yet: the wastes load once the list is fetched.
+    [Fact]
+    public void WastesOnTheDeviceLoadOnceTheirListIsFetched()
+    {
+        var dir = Game.Setup(servers);
+        Directory.CreateDirectory(Path.Combine(dir, "UnityCache"));
+        File.WriteAllLines(Path.Combine(dir, "UnityCache", "downloaded.txt"), Catalog.WasteIds);
+        Host.Start();
+        Game.Until(() => InGame);
+        Assert.Equal(Catalog.WasteIds.Order(), Object.FindObjectOfType<WasteManager>().WastesPrefabs.Keys.Order());
     }
 
     // Offline past the lock, or with no lock, the app shows the needs-internet panel and never becomes ready.

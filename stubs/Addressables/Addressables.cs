@@ -85,6 +85,10 @@ namespace UnityEngine.AddressableAssets
             return false;
         }
 
+        // Nothing is held for a handle here: releasing one only ends its use.
+        public static void Release(AsyncOperationHandle handle) { }
+        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) { }
+
         public static AsyncOperationHandle<IList<IResourceLocation>> LoadResourceLocationsAsync(object key) =>
             new AsyncOperationHandle<IList<IResourceLocation>>(Later(() => (true, Resolve(key).Cast<IResourceLocation>().ToList())));
 

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
@@ -43,6 +46,32 @@ public static class Game
         int web = online ? servers.Web.Port : ServerProcess.FreePort();
         Host.Setup(dir, device, Host.WriteNetworkSettings(Path.Combine(dir, "settings"), web, servers.Rooms.Port, servers.Remote.Port));
         return dir;
+    }
+
+    // The web service back at the unreachable address of an offline Setup: each request there is passed on to it.
+    public static IDisposable WebServiceBack(Servers servers)
+    {
+        var back = new HttpListener { Prefixes = { Host.Setting("Host") + "/" } };
+        back.Start();
+        Task.Run(async () =>
+        {
+            using var client = new HttpClient();
+            while (back.IsListening)
+            {
+                var ctx = await back.GetContextAsync();
+                var request = new HttpRequestMessage(new HttpMethod(ctx.Request.HttpMethod), $"http://127.0.0.1:{servers.Web.Port}{ctx.Request.RawUrl}");
+                if (ctx.Request.HasEntityBody)
+                {
+                    request.Content = new StreamContent(ctx.Request.InputStream);
+                    request.Content.Headers.TryAddWithoutValidation("Content-Type", ctx.Request.ContentType);
+                }
+                using var answer = await client.SendAsync(request);
+                ctx.Response.StatusCode = (int)answer.StatusCode;
+                await answer.Content.CopyToAsync(ctx.Response.OutputStream);
+                ctx.Response.Close();
+            }
+        });
+        return back;
     }
 
     public static string Start(Servers servers, string device = Configured, bool online = true)
