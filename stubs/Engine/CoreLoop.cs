@@ -55,6 +55,7 @@ namespace UnityEngine
             InFrame = true;
             try
             {
+                Input.Sync();
                 SceneManager.RunPending();
                 World.RunStarts();
                 fixedAcc += dt;

@@ -12,8 +12,8 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    // Queued events apply when the first Input member is read in a later frame; each button or
-    // finger changes at most once a frame, so a down and an up queued together span two frames.
+    // Queued events apply at the start of the next frame, whether or not anything reads Input in it; each
+    // button or finger changes at most once a frame, so a down and an up queued together span two frames.
     public static class Input
     {
         static readonly object gate = new object();
@@ -28,7 +28,7 @@ namespace UnityEngine
         public static void QueueTouch(int fingerId, Vector2 position, TouchPhase phase) { lock (gate) queue.Enqueue((fingerId, position, false, phase)); }
         public static void Clear() { lock (gate) { frame = -1; queue.Clear(); live.Clear(); for (int i = 0; i < 3; i++) held[i] = pressed[i] = released[i] = false; } }
 
-        static void Sync()
+        internal static void Sync()
         {
             if (frame == Time.frameCount) return;
             frame = Time.frameCount;
