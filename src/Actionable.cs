@@ -144,9 +144,8 @@ public class RigidbodyGrabbable : Grabbable
 
         foreach(Vector3 velocity in lastVelocities)
         {
-            // Only positive parts are checked, so movement in the negative direction on every axis
-            // still counts as inert.
-            if(velocity.x > float.Epsilon || velocity.y > float.Epsilon || velocity.z > float.Epsilon)
+            // Movement either way on any axis counts as moving.
+            if(Mathf.Abs(velocity.x) > float.Epsilon || Mathf.Abs(velocity.y) > float.Epsilon || Mathf.Abs(velocity.z) > float.Epsilon)
             {
                 return false;
             }
@@ -198,6 +197,7 @@ public class Grabbable : Actionable
     protected Transform originalParent;
     private Collider objCollider;
     private Coroutine telekinesisCoroutine;
+    private GameObject createdPivot;
 
     protected virtual void Start()
     {
@@ -222,6 +222,9 @@ public class Grabbable : Actionable
             StopCoroutine(this.telekinesisCoroutine);
 
         this.transform.SetParent(this.originalParent);
+        // The pivot of a snap stopped mid-way goes too.
+        if (this.createdPivot != null)
+            Destroy(this.createdPivot);
     }
 
     private System.Collections.IEnumerator telekinesis(float time)
@@ -236,7 +239,7 @@ public class Grabbable : Actionable
         // When the ray misses, no pivot is made and the object stays where it was caught.
         if (this.objCollider.Raycast(ray, out hit, raycastDist))
         {
-            GameObject newPivot = new GameObject("CreatedPivot");
+            GameObject newPivot = this.createdPivot = new GameObject("CreatedPivot");
 
             newPivot.transform.position = hit.point;
             newPivot.transform.SetParent(this.transform.parent);
@@ -255,6 +258,8 @@ public class Grabbable : Actionable
                 elapsedTime += Time.deltaTime;
                 yield return null;
             }
+            // The loop ends just short of the snap point, so the pivot is set on it.
+            newPivot.transform.localPosition = Vector3.zero;
 
             // Reparenting before the pivot is destroyed keeps the object from being destroyed with
             // it.
@@ -273,10 +278,10 @@ public abstract class Interactable : Actionable
 
     public override void released()
     {
-        base.released();
-        // The handler is removed after base.released, which still sees the hand reference set in
+        // The handler is removed before base.released, which clears the hand reference set in
         // catched.
         this.catcherHand.onHandMoved -= handMoved;
+        base.released();
     }
 
     protected abstract void handMoved(Transform transform);

@@ -12,11 +12,13 @@ public class AimAssist : MonoBehaviour
     [SerializeField] private LayerMask mask;
     Waste waste;
     private Vector3 aimTrackStart, aimTrackEnd, aimTrackDir;
+    private System.Action<TactileHand> catchedHandler;
 
     void Start()
     {
         waste = GetComponent<Waste>();
-        waste.onCatched += (TactileHand hand) => { stopUse(); };
+        catchedHandler = (TactileHand hand) => { stopUse(); };
+        waste.onCatched += catchedHandler;
         waste.onReleased += use;
         // Every layer except "Waste", so the aim ray passes through other wastes, and this
         // overrides the inspector value.
@@ -25,7 +27,7 @@ public class AimAssist : MonoBehaviour
 
     void OnDestroy()
     {
-        waste.onCatched -= (TactileHand hand) => { stopUse(); };
+        waste.onCatched -= catchedHandler;
         waste.onReleased -= use;
     }
 

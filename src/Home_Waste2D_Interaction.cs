@@ -42,7 +42,7 @@ public class Home_Waste2D_Interaction : MonoBehaviour, IDragHandler, IEndDragHan
         RectTransformUtility.ScreenPointToLocalPointInRectangle(
             myRectTransform.parent as RectTransform, eventData.position, eventData.pressEventCamera, out var pos);
 
-        var updatedPos = pos + offset;
+        var updatedPos = pos - offset;
 
         myRectTransform.anchoredPosition = new Vector2(
             ElasticClamp(updatedPos.x, 1000, 500),

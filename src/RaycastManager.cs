@@ -119,7 +119,8 @@ public class RaycastManager : AutoCleanupSingleton<RaycastManager>
                         tryGetWasteRaycasted(ray, out hit);
                     }
                 }
-                else if (Input.GetMouseButtonUp(0))
+                // A hand left after the button went up during a pause is released too.
+                else if (Input.GetMouseButtonUp(0) || hands.ContainsKey(10))
                 {
                     HandleTouch(10, new RaycastHit(), TouchPhase.Ended);
                     trailBehavior.SetActive(false);
@@ -133,6 +134,8 @@ public class RaycastManager : AutoCleanupSingleton<RaycastManager>
                     Ray ray = cam.ScreenPointToRay(touch.position);
                     if (touch.phase == TouchPhase.Began)
                     {
+                        // A hand this finger kept from a touch that ended during a pause is released first.
+                        HandleTouch(touch.fingerId, new RaycastHit(), TouchPhase.Ended);
                         if (Physics.SphereCast(cam.transform.position, 0.2f, ray.direction, out hit, 100f, layerMap))
                         {
                             HandleTouch(touch.fingerId, hit, TouchPhase.Began);
@@ -144,10 +147,10 @@ public class RaycastManager : AutoCleanupSingleton<RaycastManager>
                         // so sliding onto a waste catches it.
                         if (hands.TryGetValue(touch.fingerId, out TactileHand hand))
                         {
-                            if (Physics.Raycast(ray, out hit, 100f, layerGround))
+                            // Ended and Canceled touches need no ground hit, so the hand is
+                            // removed for that finger wherever it is lifted.
+                            if (Physics.Raycast(ray, out hit, 100f, layerGround) || touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
                             {
-                                // Ended and Canceled touches also need a ground hit here,
-                                // otherwise the hand is never removed for that finger.
                                 HandleTouch(touch.fingerId, hit, touch.phase);
                             }
                         }

@@ -45,8 +45,11 @@ public class TactileHand : MonoBehaviour
 
     private void Awake()
     {
-        // The snap point is always reset to this hand's own transform.
-        objectSnap = this.transform;
+        // With no bone assigned, the snap point is this hand's own transform.
+        if (objectSnap == null)
+        {
+            objectSnap = this.transform;
+        }
     }
 
     private void Update()
@@ -61,6 +64,8 @@ public class TactileHand : MonoBehaviour
     /// <param name="actionable">Objet qui a l'interface "Actionable"</param>
     public void catchObject(Actionable actionable)
     {
+        // What the hand already holds is let go first: a hand holds one object at a time.
+        releaseObject();
         if (actionable.IsCatched)
         {
             actionable.CatcherHand.releaseObject();

@@ -12,6 +12,7 @@ public class TrailObj : MonoBehaviour
     private bool enableTrail = true;
 
     public TrailRenderer trailerRenderer;
+    private Material trailMaterial;
 
     // Use this for initialization
     void Start()
@@ -29,14 +30,23 @@ public class TrailObj : MonoBehaviour
         trailerRenderer.widthCurve = curve;
         // Each point lasts 0.26 s.
         trailerRenderer.time = 0.26f;
-        // A new material is made per object, so colour changes don't touch a shared asset.
-        trailerRenderer.material = new Material(Shader.Find("Sprites/Default"));
+        // A new material is made per object, so colour changes don't touch a shared asset; it is
+        // destroyed with the object.
+        trailerRenderer.material = trailMaterial = new Material(Shader.Find("Sprites/Default"));
         trailerRenderer.material.color = Color.white;
         trailerRenderer.material.EnableKeyword("_EMISSION");
         trailerRenderer.material.SetColor("_EmissionColor", Color.white * 5);
         // Zero distance adds a vertex every frame, giving the smoothest trail at the highest
         // vertex count.
         trailerRenderer.minVertexDistance = 0f;
+    }
+
+    void OnDestroy()
+    {
+        if (trailMaterial != null)
+        {
+            Destroy(trailMaterial);
+        }
     }
     private void OnCollisionStay(Collision other)
     {

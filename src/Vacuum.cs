@@ -6,8 +6,8 @@ public class Vacuum : MonoBehaviour
 {
     [SerializeField] private float vacuumSpeed = 20f;
     /// <summary>
-    /// With the default of 2, a multiplier starting at 1 grows as 2, 4, 16, 65536 over the stalled
-    /// physics steps, then overflows to infinity.
+    /// With the default of 2, a multiplier starting at 1 grows as 2, 4, 8, 16 over the stalled
+    /// physics steps.
     /// </summary>
     [SerializeField, Tooltip("When the waste is blocked the garbage increases the force of the vacuum exponentially (value should be strictly higher than 1)")]
     private float multiplierSpeed = 2;
@@ -70,7 +70,9 @@ public class Vacuum : MonoBehaviour
 
     void OnTriggerExit(Collider other)
     {
-        if (other.GetComponent<Waste>() != null) {
+        Waste otherWaste = other.GetComponent<Waste>();
+        if (otherWaste != null) {
+            otherWaste.onThisActionableDestroy -= onWasteDestroy;
             onWasteExitLogic(other);
         }
     }
@@ -100,20 +102,19 @@ public class Vacuum : MonoBehaviour
             // A waste not rising is treated as stuck, and its pull is raised on each physics step.
             if (otherWaste.RB.velocity.y < float.Epsilon)
             {
-                // The changed copy is never written back to the dictionary, since the struct is
-                // copied out by value.
-                vacuumWasteInfos.vacuumForceMultiplier = Mathf.Pow(multiplierSpeed, vacuumWasteInfos.vacuumForceMultiplier);
+                vacuumWasteInfos.vacuumForceMultiplier *= multiplierSpeed;
 
             }
             else
             {
                 vacuumWasteInfos.vacuumForceMultiplier = 1;
             }
+            // The struct is copied out by value, so the changed copy is written back.
+            wastesToVacuum[other] = vacuumWasteInfos;
 
             Vector3 direction = (this.transform.position - wasteWorldBoundsCenter) * vacuumSpeed * vacuumWasteInfos.vacuumForceMultiplier;
-            // The y part is the world height of the waste's centre rather than a vertical pull
-            // toward the bin.
-            Vector3 directionWoY = new Vector3(direction.x, wasteWorldBoundsCenter.y, direction.z);
+            // Only the horizontal pull is kept; gravity drives the fall into the bin.
+            Vector3 directionWoY = new Vector3(direction.x, 0, direction.z);
             otherWaste.RB.AddForce(directionWoY, ForceMode.Acceleration);
         }
         

@@ -38,7 +38,7 @@ public class Waste : RigidbodyGrabbable
     [SerializeField] private GameObject tooltip;
     public bool isGrabByLeft;
     [SerializeField, HideInInspector] private bool isAnalyzed;
-    public bool IsAnalyzed { get; set; }
+    public bool IsAnalyzed { get { return isAnalyzed; } set { isAnalyzed = value; } }
     [SerializeField] private MeshCollider wasteCollider;
     public MeshCollider WasteCollider { get { return wasteCollider; } }
     private List<Garbage> goodGarbages;
@@ -394,8 +394,8 @@ public class Waste : RigidbodyGrabbable
 
     private Vacuum currentVacuum;
     /// <summary>
-    /// The first vacuum to ask claims the waste; others get false until a trigger exit clears the
-    /// claim.
+    /// The first vacuum to ask claims the waste; others get false until the waste leaves that
+    /// vacuum's trigger.
     /// </summary>
     public bool CanBeVaccumed(Vacuum vacuum)
     {
@@ -417,6 +417,10 @@ public class Waste : RigidbodyGrabbable
 
     private void OnTriggerExit(Collider other)
     {
-        currentVacuum = null;
+        // Only leaving the claiming vacuum clears the claim.
+        if (other.GetComponent<Vacuum>() == currentVacuum)
+        {
+            currentVacuum = null;
+        }
     }
 }

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using USM = UnityEngine.SceneManagement.SceneManager;
 
 [Collection("engine")]
 public class RoundTests : IDisposable
@@ -84,6 +85,16 @@ public class RoundTests : IDisposable
             Game.Frames(1);
             Assert.Equal(phase, Text("PhaseText"));
             Assert.All(Wastes(), w => Assert.Equal(arrows, w.arrows.Single().gameObject.activeSelf));
+            if (!arrows)
+            {
+                // An analyzed waste shows its arrows while held.
+                var analyzed = Top();
+                analyzed.IsAnalyzed = true;
+                Terminal.Run($"mouse {Game.ScreenPoint(analyzed.transform.position)} down");
+                Game.Frames(0.3f);
+                Assert.True(analyzed.arrows.Single().gameObject.activeSelf);
+                Terminal.Run("mouse 0 0 up");
+            }
             for (int i = 0; i < 3; i++) Throw();
         }
         Game.Frame();
@@ -130,6 +141,30 @@ public class RoundTests : IDisposable
         }
     }
 
+    // The ground stops short of the screen's right edge: a finger lifted there lets go of its waste, and its next touch catches again.
+    [Fact]
+    public void AFingerLiftedWhereNoGroundIsUnderItLetsGoAndItsNextTouchCatches()
+    {
+        Game.ToConfiguration(servers);
+        Game.Click("PlayButton");
+        Game.Until(() => Wastes().Length == 3);
+        Game.Frames(1);
+        Game.Find("Ground").GetComponent<BoxCollider>().size = new Vector3(4, 0.2f, 20);
+        var (waste, edge) = (Top(), Game.ScreenPoint(new Vector3(2.6f, 0, 0)));
+        Terminal.Run($"touch 1 {Game.ScreenPoint(waste.transform.position)} began");
+        Game.Frames(0.3f);
+        Terminal.Run($"touch 1 {edge} moved");
+        Game.Frame();
+        Terminal.Run($"touch 1 {edge} ended");
+        Game.Frames(0.3f);
+        Assert.False(waste.IsCatched);
+        Assert.Empty(Object.FindObjectsOfType<TactileHand>());
+        var next = Wastes().First(w => w != waste);
+        Terminal.Run($"touch 1 {Game.ScreenPoint(next.transform.position)} began");
+        Game.Frames(0.3f);
+        Assert.True(next.IsCatched);
+    }
+
     // A waste dropped at the far edge of the vacuum above a bin falls just beyond the collector's reach; the vacuum pulls it in.
     [Fact]
     public void TheVacuumPullsAWasteDroppedAtItsEdgeIntoTheBin()
@@ -143,6 +178,51 @@ public class RoundTests : IDisposable
         Drag(Game.ScreenPoint(waste.transform.position), Game.ScreenPoint(bin.transform.position + new Vector3(0, 1, 0.55f)));
         Game.Until(() => !waste, 5);
         Assert.Equal("+10", bin.GetComponentInChildren<TMP_Text>().text);
+    }
+
+    // An interactable that counts the hand moves it hears.
+    class Knob : Interactable
+    {
+        public int moves;
+        protected override void handMoved(Transform hand) => moves++;
+    }
+
+    // A hand snaps what it catches to its bone and holds one object at a time; an interactable hears the hand until released or destroyed.
+    [Fact]
+    public void AHandHoldsOneObjectOnItsBoneAndAnInteractableHearsItUntilReleasedOrDestroyed()
+    {
+        Game.Setup(servers);
+        TactileHand hand = null;
+        Grabbable box = null;
+        Knob knob = null;
+        USM.BuildIn("Hands", () =>
+        {
+            hand = Object.Instantiate(USM.BuildPrefab(() =>
+            {
+                var h = Host.Add<TactileHand>("Hand");
+                Host.Set(h, "objectSnap", Host.Node("Bone", h.transform).transform);
+                return h;
+            }));
+            box = Host.Add<BoxCollider>("Box").gameObject.AddComponent<Grabbable>();
+            knob = Host.Add<Knob>("Knob");
+        });
+        Game.Frame();
+        hand.catchObject(box);
+        Game.Frames(0.5f);
+        Assert.Equal("Bone", box.transform.parent.name);
+        hand.catchObject(knob);
+        Assert.False(box.IsCatched);
+        Game.Frame();
+        hand.releaseObject();
+        int moves = knob.moves;
+        Game.Frame();
+        Assert.True(moves > 0 && knob.moves == moves && !knob.IsCatched);
+        hand.catchObject(knob);
+        Object.Destroy(knob);
+        Game.Frame();
+        moves = knob.moves;
+        Game.Frame();
+        Assert.Equal(moves, knob.moves);
     }
 
     [Theory]
@@ -261,6 +341,27 @@ public class RoundTests : IDisposable
         Game.Frames(2);
         Assert.False(Shown("Pause"));
         Assert.NotEqual(chrono, Text("ChronoText"));
+
+        // A waste held at the pause and let go during it is dropped (by the mouse at resume, by a finger at its next touch);
+        // the next press catches it with a single hand.
+        foreach (var (down, up) in new[] { ("mouse {0} down", "mouse 0 0 up"), ("touch 1 {0} began", "touch 1 0 0 ended") })
+        {
+            var held = Top();
+            Terminal.Run(string.Format(down, Game.ScreenPoint(held.transform.position)));
+            Game.Frames(0.3f);
+            Game.Click("PauseButton");
+            Terminal.Run(up);
+            Game.Frames(0.5f);
+            Game.Click("ResumeButton");
+            Game.Frames(0.3f);
+            Assert.True(down.StartsWith("touch") || !held.IsCatched);
+            Terminal.Run(string.Format(down, Game.ScreenPoint(held.transform.position)));
+            Game.Frames(0.3f);
+            Assert.True(held.IsCatched);
+            Assert.Single(Object.FindObjectsOfType<TactileHand>());
+            Terminal.Run(up);
+            Game.Frames(0.3f);
+        }
     }
 
     [Theory]
