@@ -118,8 +118,7 @@ public static class HttpHelper
         }
         else
         {
-            File.Delete(path);
-            File.Move(path + ".part", path);
+            File.Move(path + ".part", path, true);
             callbackData?.Invoke(path);
         }
 

@@ -27,18 +27,13 @@ public class WasteGameManager : AutoCleanupSingleton<WasteGameManager>
         for (int i = 0; i < GameConfigFileSingleton.Instance.WastesData.Count; i++)
         {
             JSONObject diff = GameConfigFileSingleton.Instance.WastesData[i].GetField("difficulties");
-            // Each waste goes into the list of each difficulty its data names.
-            if (diff.HasField("easy"))
+            // Each waste goes into the list of each difficulty its data names, as "easy", "medium" or "hard".
+            foreach (var (difficulty, wastesName) in wastesListDifficulty)
             {
-                wastesListDifficulty[0].Item2.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str);
-            }
-            if (diff.HasField("medium"))
-            {
-                wastesListDifficulty[1].Item2.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str);
-            }
-            if (diff.HasField("hard"))
-            {
-                wastesListDifficulty[2].Item2.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str);
+                if (diff.HasField(difficulty.ToString().ToLower()))
+                {
+                    wastesName.Add(GameConfigFileSingleton.Instance.WastesData[i].GetField("waste_id").str);
+                }
             }
         }
     }
