@@ -147,13 +147,13 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
         WasteManager.onWastesFileChecked += wasteFileChecked;
         GarbageManager.onDownloadedAffichette += affichettesChecked;
 
-        AddressableAbstract<SceneManager>.onLoaded += scenesLoaded;
-        AddressableAbstract<GarbageManager>.onLoaded += garbagesLoaded;
-        AddressableAbstract<WasteManager>.onLoaded += wastesLoaded;
+        SceneManager.onLoaded += scenesLoaded;
+        GarbageManager.onLoaded += garbagesLoaded;
+        WasteManager.onLoaded += wastesLoaded;
 
-        AddressableAbstract<WasteManager>.onErrorDownload += () => Debug.LogError("Impossible de télécharger les wastes assets");
-        AddressableAbstract<SceneManager>.onErrorDownload += () => Debug.LogError("Impossible de télécharger les scenes assets");
-        AddressableAbstract<GarbageManager>.onErrorDownload += () => Debug.LogError("Impossible de télécharger les garbages assets");
+        WasteManager.onErrorDownload += () => Debug.LogError("Impossible de télécharger les wastes assets");
+        SceneManager.onErrorDownload += () => Debug.LogError("Impossible de télécharger les scenes assets");
+        GarbageManager.onErrorDownload += () => Debug.LogError("Impossible de télécharger les garbages assets");
 
         DownloadUIManager.onClickCleanApp += cleanApplication;
 
@@ -177,9 +177,9 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
         Application.lowMemory -= HandleAppLowMemory;
         Application.quitting -= HandleApplicationQuit;
 
-        AddressableAbstract<WasteManager>.onLoaded -= wastesLoaded;
-        AddressableAbstract<SceneManager>.onLoaded -= scenesLoaded;
-        AddressableAbstract<GarbageManager>.onLoaded -= garbagesLoaded;
+        WasteManager.onLoaded -= wastesLoaded;
+        SceneManager.onLoaded -= scenesLoaded;
+        GarbageManager.onLoaded -= garbagesLoaded;
 
         onNeedGameConfig -= associateTierChecked;
         onNeedDownloadAffichette -= gameConfigChecked;
@@ -246,7 +246,7 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
 
             appIsReady();
             StopCoroutine(appReadyCoroutine);
-            AddressableAbstract<SceneManager>.Instance.loadingInGameScenes();
+            SceneManager.Instance.loadingInGameScenes();
         }
         else
         {
@@ -404,7 +404,7 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
         Caching.ClearCache();
         GameConfigFileSingleton.Instance.deleteFile();
         WastesFileSingleton.Instance.deleteFile();
-        AddressableAbstract<GarbageManager>.Instance.deleteAffichettes();
+        GarbageManager.Instance.deleteAffichettes();
 
         Debug.LogError("L'application a été nettoyée");
         launchCheckAppReady();
@@ -423,11 +423,11 @@ public class AppManager : LazyInstantiatedSingleton<AppManager>
         bool postLogsFinished = false;
         bool postStatsFinished = false;
 
-        AutoCleanupSingleton<GameStatsManager>.Instance.sendGameStatisticFiles(() =>
+        GameStatsManager.Instance.sendGameStatisticFiles(() =>
         {
             postStatsFinished = true;
         }, 1);
-        AutoCleanupSingleton<LogsManager>.Instance.postLogsToServ(() =>
+        LogsManager.Instance.postLogsToServ(() =>
         {
             postLogsFinished = true;
         }, 1);

@@ -12,7 +12,7 @@ public class VersionNumber : MonoBehaviour
     {
         text = GetComponent<TMP_Text>();
         i18nManager.OnChangeLang += updateLang;
-        updateLang(AutoCleanupSingleton<i18nManager>.Instance.CurrentLang, null);
+        updateLang(i18nManager.Instance.CurrentLang, null);
     }
 
     void OnDestroy()
@@ -22,7 +22,7 @@ public class VersionNumber : MonoBehaviour
 
     void updateLang(string lang, Sprite flag)
     {
-        string versionText = AutoCleanupSingleton<i18nManager>.Instance.getTranslation("version");
+        string versionText = i18nManager.Instance.getTranslation("version");
         // An empty translation falls back to the word "version". Example: "version : " followed by
         // Application.version.
         text.text = (versionText.Length == 0 ? "version" : versionText) + " : " + Application.version;
