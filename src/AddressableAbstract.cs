@@ -33,7 +33,7 @@ public abstract class AddressableAbstract<T> : MonoBehaviour where T : MonoBehav
                 // to hold one.
                 if (_instance == null)
                 {
-                    _instance = new GameObject(typeof(T)?.ToString()).AddComponent<T>();
+                    _instance = new GameObject(typeof(T).ToString()).AddComponent<T>();
                 }
             }
 

@@ -49,7 +49,7 @@ public static class AddressableHelper
         // On failure null is returned and onComplete is never called.
         if (handle.Status != AsyncOperationStatus.Succeeded)
             return null;
-        onComplete?.Invoke((List<T>)(object)handle.Result);
-        return (List<T>)(object)handle.Result;
+        onComplete?.Invoke((List<T>)handle.Result);
+        return (List<T>)handle.Result;
     }
 }

@@ -104,7 +104,7 @@ public static class HttpHelper
         // The body is streamed to a side file that replaces path only on success, so an error
         // answer leaves a file saved before as it was. callbackData receives that path rather
         // than the content.
-        www.downloadHandler = (DownloadHandler) new DownloadHandlerFile(path + ".part");
+        www.downloadHandler = new DownloadHandlerFile(path + ".part");
 
         yield return www.SendWebRequest();
 

@@ -155,13 +155,12 @@ public static class PersistanceData
 
     public static string LoadStatistiquesFile()
     {
-        string fileStatJson = PREFIX_GAMESTAT;
         // Needs at least two loaded scenes, because index 1 is the second one.
         string nomScene = UnityEngine.SceneManagement.SceneManager.GetSceneAt(1).name;
         string extention=".json";
         // Names the file gameStatistique_<scene>_dd-MM-yyyy.json, so each scene starts a new file
         // every day.
-        string fileName = PathHelper.GetPath(fileStatJson+nomScene+"_"+System.DateTime.Now.ToString("dd-MM-yyyy") + extention);
+        string fileName = PathHelper.GetPath(PREFIX_GAMESTAT+nomScene+"_"+System.DateTime.Now.ToString("dd-MM-yyyy") + extention);
 
         if (!File.Exists(fileName)) //Si le fichier n'existe pas
         {

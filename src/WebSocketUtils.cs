@@ -11,10 +11,6 @@ using WebSocketSharp;
 /// </summary>
 public abstract class WebSocketUtils : AutoCleanupSingleton<WebSocketUtils>
 {
-    protected WebSocketUtils()
-    {
-    }
-
     public SocketIOComponent socket;
 
     public abstract void Start();
