@@ -75,27 +75,27 @@ public class GameRoomManager : RoomManager<GameRoomState> {
         // its changes.
         room.State.players.OnAdd += (key, player) => {
             player.OnChange += (changes) => {
-                changes.ForEach(obj => {
-                    switch (obj.Field) {
+                changes.ForEach(change => {
+                    switch (change.Field) {
                         case "isConnected":
-                            OnPlayerConnectionChange?.Invoke(player, (bool) obj.Value);
+                            OnPlayerConnectionChange?.Invoke(player, (bool) change.Value);
                             break;
                         case "mode":
-                            OnPlayerModeChange?.Invoke(player, (string) obj.Value);
+                            OnPlayerModeChange?.Invoke(player, (string) change.Value);
                             break;
                         case "difficulty":
                             // Schema "number" fields arrive as float, so the value is unboxed to
                             // float first; a direct (int) cast on the boxed float would throw.
-                            OnPlayerDifficultyChange?.Invoke(player, (int) (float) obj.Value);
+                            OnPlayerDifficultyChange?.Invoke(player, (int) (float) change.Value);
                             break;
                         case "timer":
-                            OnPlayerTimerChange?.Invoke(player, (string) obj.Value);
+                            OnPlayerTimerChange?.Invoke(player, (string) change.Value);
                             break;
                         case "lives":
-                            OnPlayerLivesChange?.Invoke(player, (int) (float) obj.Value);
+                            OnPlayerLivesChange?.Invoke(player, (int) (float) change.Value);
                             break;
                         case "score":
-                            OnPlayerScoreChange?.Invoke(player, (int) (float) obj.Value);
+                            OnPlayerScoreChange?.Invoke(player, (int) (float) change.Value);
                             break;
                     }
                 });

@@ -54,7 +54,7 @@ public class GameStatsManager : AutoCleanupSingleton<GameStatsManager> {
                 HttpHelper.PostData(
                     NetworkFileSingleton.Instance.LinkPostGameStatistic,
                     data,
-                    callBack =>
+                    response =>
                     {
                         //file had been sent, delete it
                         File.Delete(files[i]);

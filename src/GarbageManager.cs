@@ -109,7 +109,7 @@ public class GarbageManager: AddressableAbstract<GarbageManager>
 
     public string getUrlFromNameAffichette(string name_affichette)
     {
-        string name = "";
+        string url = "";
         JSONObject resultList = GameConfigFileSingleton.Instance.AffichetteDownloadData;
         for (int i = 0; i < resultList.Count; i++)
         {
@@ -117,10 +117,10 @@ public class GarbageManager: AddressableAbstract<GarbageManager>
             // is an empty string.
             if (resultList[i].GetField("name").str == name_affichette)
             {
-                name = resultList[i].GetField("url").str;
+                url = resultList[i].GetField("url").str;
             }
         }
-        return name;
+        return url;
     }
 
     public void deleteAffichettes()

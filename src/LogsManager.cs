@@ -38,7 +38,7 @@ public class LogsManager : AutoCleanupSingleton<LogsManager>
         {
             // Every outcome, including a thrown exception, ends by invoking the callback exactly
             // once, so callers can always chain on it.
-            StartCoroutine(HttpHelper.PostData(NetworkFileSingleton.Instance.LinkPostHardwareError, LogFileSingleton.Instance.getJsonError(), (string callBack) =>
+            StartCoroutine(HttpHelper.PostData(NetworkFileSingleton.Instance.LinkPostHardwareError, LogFileSingleton.Instance.getJsonError(), (string response) =>
             {
                 // The local log file is deleted only after a successful upload, and only in
                 // non-debug builds.

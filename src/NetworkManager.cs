@@ -139,7 +139,7 @@ public class NetworkManager : WebSocketUtils
 
     public void bindListeners()
     {
-        socket.On("connect", delegate (SocketIOEvent socket)
+        socket.On("connect", delegate (SocketIOEvent e)
         {
             // Each connection or reconnection sends the device identity under "hardware_connect".
             sendIdentification("hardware_connect");

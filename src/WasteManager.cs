@@ -50,12 +50,12 @@ public class WasteManager : AddressableAbstract<WasteManager>
             if (assetLocations[i].ResourceType == typeof(GameObject))
             {
 
-                string s = assetLocations[i].PrimaryKey;
+                string assetName = assetLocations[i].PrimaryKey;
 
                 // Only assets listed in the game config are loaded.
-                if (GameConfigFileSingleton.Instance.doesWasteBelongsInConfig(s))
+                if (GameConfigFileSingleton.Instance.doesWasteBelongsInConfig(assetName))
                 {
-                    yield return loadOne(s);
+                    yield return loadOne(assetName);
                 }
             }
 
