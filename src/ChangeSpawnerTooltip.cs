@@ -7,7 +7,7 @@ public class ChangeSpawnerTooltip : MonoBehaviour
     /// </summary>
     public void ChangeAlwaysShowTooltip(bool AlwaysShowTooltip)
     {
-        AutoCleanupSingleton<SpawnerManager>.Instance.changeConstantTooltip(AlwaysShowTooltip);
+        SpawnerManager.Instance.changeConstantTooltip(AlwaysShowTooltip);
 
     }
 }

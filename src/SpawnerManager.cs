@@ -46,7 +46,7 @@ public class SpawnerManager : AutoCleanupSingleton<SpawnerManager>
 
         firstItemsIndex = 1;
         maxWastesInGame = 10;
-        if (LazyInstantiatedSingleton<AppManager>.Instance.APPLICATION_PLATFORM == PlatformType.Tablette)
+        if (AppManager.Instance.APPLICATION_PLATFORM == PlatformType.Tablette)
         {
             isOnePlayer = true;
             quincunx = false;
