@@ -59,8 +59,7 @@ public class AimAssist : MonoBehaviour
         float currentHeight, t;
         // Offset between pivot and collider centre, taken once at release, so the pivot is placed
         // where the centre should be on the line.
-        Bounds colliderBounds = new Bounds(waste.WasteCollider.bounds.center, waste.WasteCollider.bounds.size);
-        Vector3 pivotOffset = waste.transform.position - colliderBounds.center;
+        Vector3 pivotOffset = waste.transform.position - waste.WasteCollider.bounds.center;
         while (shouldBeDirect())
         {
             currentHeight = waste.WasteCollider.bounds.center.y;

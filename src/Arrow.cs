@@ -73,7 +73,7 @@ public class Arrow : MonoBehaviour
     {
         // Fills points from index 1, stopping at the array length or the point count. Extra values
         // may overwrite the last point.
-        for (int i = 1, count = (int)Mathf.Min(points.Length + 1, this.points.Count); i < count; i++) {
+        for (int i = 1, count = Mathf.Min(points.Length + 1, this.points.Count); i < count; i++) {
             this.points[i].position = points[i - 1];
         }
     }

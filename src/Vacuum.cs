@@ -43,13 +43,11 @@ public class Vacuum : MonoBehaviour
             otherWaste.onThisActionableDestroy += onWasteDestroy;
 
             var center = otherWaste.WasteCollider.bounds.center;
-            var size = otherWaste.WasteCollider.bounds.size;
-            Bounds wasteBounds = new Bounds(center, size);
 
             VacuumWasteInfos vacuumWasteInfos = new VacuumWasteInfos { 
                 waste = otherWaste,
                 vacuumForceMultiplier = 1f, 
-                wasteCenter = otherWaste.transform.InverseTransformPoint(wasteBounds.center) 
+                wasteCenter = otherWaste.transform.InverseTransformPoint(center) 
             };
             
             // TryAdd ignores a second entry for the same collider, so the first multiplier and

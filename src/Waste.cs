@@ -183,7 +183,6 @@ public class Waste : RigidbodyGrabbable
     private void computeStartTransform()
     {
         Bounds bounds = this.WasteCollider.bounds;
-        bounds = new Bounds(this.WasteCollider.bounds.center, this.wasteCollider.bounds.size);
         Vector3 size = bounds.size;
         float maxSize = Mathf.Max(Mathf.Max(size.x, size.y), size.z);
         // Example: with a largest side of 0.84 m and desiredSize 0.42, the local scale is halved.
@@ -225,8 +224,7 @@ public class Waste : RigidbodyGrabbable
     private List<Garbage> findGoodGarbages()
     {
         List <Garbage> toReturn = new List<Garbage>();
-        List<Garbage> allGarbages = new List<Garbage>();
-        allGarbages = GarbageGameManager.Instance.createdGarbages;
+        List<Garbage> allGarbages = GarbageGameManager.Instance.createdGarbages;
 
         for (int i = 0; i < this.WasteGameData.WasteCategories.Count; i++)
         {
