@@ -97,9 +97,9 @@ public class GarbageGameManager : AutoCleanupSingleton<GarbageGameManager>
         WasteCategory wasteCategory = new WasteCategory(garbageData.GetField("name").str, garbageData.GetField("color").str);
         // The poster path points at the local folder that GarbageManager downloads into, so the
         // image is only present after that download has run.
-        string wasteSpritePath = PathHelper.GetPath(GarbageManager.FOLDER_AFFICHETTE) + "/" + garbageData.GetField("picture").str;
+        string affichettePath = PathHelper.GetPath(GarbageManager.FOLDER_AFFICHETTE) + "/" + garbageData.GetField("picture").str;
 
-        return new GarbageData(GameDifficulty.jsonToDifficulty(garbageData.GetField("difficulties")), garbageData.GetField("id").str, difficulties, wasteCategory, wasteSpritePath);
+        return new GarbageData(GameDifficulty.jsonToDifficulty(garbageData.GetField("difficulties")), garbageData.GetField("id").str, difficulties, wasteCategory, affichettePath);
 
     }
 

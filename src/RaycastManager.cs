@@ -211,13 +211,13 @@ public class RaycastManager : AutoCleanupSingleton<RaycastManager>
 
             case TouchPhase.Ended:
             case TouchPhase.Canceled:
-                if (hands.TryGetValue(touchFingerId, out TactileHand handDefault))
+                if (hands.TryGetValue(touchFingerId, out TactileHand handEnded))
                 {
                     // Removed from the map before release so handlers of the release cannot find
                     // this hand again.
                     hands.Remove(touchFingerId);
-                    handDefault.releaseObject();
-                    Destroy(handDefault.gameObject);
+                    handEnded.releaseObject();
+                    Destroy(handEnded.gameObject);
                 }
                 break;
         }

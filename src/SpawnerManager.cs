@@ -147,13 +147,13 @@ public class SpawnerManager : AutoCleanupSingleton<SpawnerManager>
         for (int i = 0; i < listWaste.Count;)
         {
             Spawner spawner = spawnersByPlayer[isOnePlayer ? 0 : 1].spawnersOneTime[i];
-            Waste prefab = spawner.spawn(listWaste[i]);
-            prefab.transform.parent = objPool.transform;
-            prefab.ShowArrow = withArrow;
-            prefab.ShowArrowAtStart = withArrow;
+            Waste waste = spawner.spawn(listWaste[i]);
+            waste.transform.parent = objPool.transform;
+            waste.ShowArrow = withArrow;
+            waste.ShowArrowAtStart = withArrow;
             if (withHalo && contourRemediation != null)
             {
-                addDecoratorSpawnerRemediation(prefab, spawner.transform);
+                addDecoratorSpawnerRemediation(waste, spawner.transform);
             }
 
 
@@ -285,13 +285,13 @@ public class SpawnerManager : AutoCleanupSingleton<SpawnerManager>
         {
             spawnerSelected = spawnersByPlayer[isOnePlayer ? 0 : 1].spawnersRepeat[UnityEngine.Random.Range(0, spawnersByPlayer[isOnePlayer ? 0 : 1].spawnersRepeat.Count)];
         }
-        Waste prefab = spawnerSelected.spawn(getWasteToSpawn());
-        prefab.transform.parent = objPool.transform;
-        prefab.ShowArrow = withArrow;
-        prefab.ShowArrowAtStart = false;
+        Waste waste = spawnerSelected.spawn(getWasteToSpawn());
+        waste.transform.parent = objPool.transform;
+        waste.ShowArrow = withArrow;
+        waste.ShowArrowAtStart = false;
         if (withHalo && contourRemediation != null)
         {
-            addDecoratorSpawnerRemediation(prefab, spawnerSelected.transform);
+            addDecoratorSpawnerRemediation(waste, spawnerSelected.transform);
         }
     }
 
