@@ -11,9 +11,9 @@ public class ModeArcade : Mode
     public override void play()
     {
         // The timer only advances while launched and before the game is flagged finished.
-        if (AutoCleanupSingleton<GameManager>.Instance.CurrentGame.GameTimer.isTimerLaunch && !AutoCleanupSingleton<GameManager>.Instance.CurrentGame.isGameFinish())
+        if (GameManager.Instance.CurrentGame.GameTimer.isTimerLaunch && !GameManager.Instance.CurrentGame.isGameFinish())
         {
-            AutoCleanupSingleton<GameManager>.Instance.CurrentGame.GameTimer.updateTimer();
+            GameManager.Instance.CurrentGame.GameTimer.updateTimer();
         }
     }
 
@@ -21,7 +21,7 @@ public class ModeArcade : Mode
     {
         stop();
         //MAKE THE PLAYER TAKE A PAUSE
-        AutoCleanupSingleton<ModeManager>.Instance.setModeAfterDelay(new ModeFixe(), 3.5f);
+        ModeManager.Instance.setModeAfterDelay(new ModeFixe(), 3.5f);
     }
 
     public override void init()
@@ -37,13 +37,13 @@ public class ModeArcade : Mode
         Garbage.onGoodWasteEnter += wasteEnterOnGoodGarbage;
         Garbage.onWrongWasteEnter += wasteEnterOnBadGarbage;
         Ground.onWasteEnterGroundEvent += wasteEnterOnGround;
-        AutoCleanupSingleton<SpawnerManager>.Instance.cleanAllWastesInScene();
-        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.GameTimer.isTimerLaunch = false;
-        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.CurrentSettings.difficulty.ToString().ToLower();
-        AutoCleanupSingleton<RaycastManager>.Instance.clearHands();
-        AutoCleanupSingleton<SpawnerManager>.Instance.ClearDifficultyData();
+        SpawnerManager.Instance.cleanAllWastesInScene();
+        GameManager.Instance.CurrentGame.GameTimer.isTimerLaunch = false;
+        GameManager.Instance.CurrentGame.CurrentSettings.difficulty.ToString().ToLower();
+        RaycastManager.Instance.clearHands();
+        SpawnerManager.Instance.ClearDifficultyData();
         // Spawning starts after a 6 second delay so the challenge screen can show first.
-        AutoCleanupSingleton<SpawnerManager>.Instance.startWastesSpawnsAfterSeconds(6);
+        SpawnerManager.Instance.startWastesSpawnsAfterSeconds(6);
 
         ModeUIManager.Instance.showScreen(this);
 
@@ -57,9 +57,9 @@ public class ModeArcade : Mode
         Garbage.onGoodWasteEnter -= wasteEnterOnGoodGarbage;
         Garbage.onWrongWasteEnter -= wasteEnterOnBadGarbage;
         Ground.onWasteEnterGroundEvent -= wasteEnterOnGround;
-        AutoCleanupSingleton<SpawnerManager>.Instance.cleanAllWastesAndStopSpawn();
-        AutoCleanupSingleton<SpawnerManager>.Instance.UnsuscribeExceptionSpawn();
-        AutoCleanupSingleton<RaycastManager>.Instance.clearHands();
+        SpawnerManager.Instance.cleanAllWastesAndStopSpawn();
+        SpawnerManager.Instance.UnsuscribeExceptionSpawn();
+        RaycastManager.Instance.clearHands();
     }
 
     /// <summary>
@@ -80,29 +80,29 @@ public class ModeArcade : Mode
 
     public void wasteEnterOnGoodGarbage(Garbage garbage, Waste waste)
     {
-        int lastScore = AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.Score;
-        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.addAction(new ActionPlayer(waste, garbage, false));
-        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.StrikeData.addStrike();
-        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.setScore(waste.ScorePoint);
+        int lastScore = GameManager.Instance.CurrentGame.PlayerData.Score;
+        GameManager.Instance.CurrentGame.PlayerData.addAction(new ActionPlayer(waste, garbage, false));
+        GameManager.Instance.CurrentGame.PlayerData.StrikeData.addStrike();
+        GameManager.Instance.CurrentGame.PlayerData.setScore(waste.ScorePoint);
 
         // Garbage bins are reshuffled each time the score crosses a multiple of 300, e.g. 280 to
         // 310 triggers once, 310 to 350 does not.
-        int ScoreOn300 =(int)(AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.Score/300f);
-        if (ScoreOn300 > 0 && AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.Score >= 300*ScoreOn300 && lastScore < 300*ScoreOn300)
+        int ScoreOn300 =(int)(GameManager.Instance.CurrentGame.PlayerData.Score/300f);
+        if (ScoreOn300 > 0 && GameManager.Instance.CurrentGame.PlayerData.Score >= 300*ScoreOn300 && lastScore < 300*ScoreOn300)
         {
-            AutoCleanupSingleton<GarbageGameManager>.Instance.HandleRandomGarbagesPlaces();
+            GarbageGameManager.Instance.HandleRandomGarbagesPlaces();
         }
     }
 
     public void wasteEnterOnBadGarbage(Garbage garbage, Waste waste)
     {
-        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.addAction(new ActionPlayer(waste, garbage, true));
-        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.StrikeData.resetStrike();
+        GameManager.Instance.CurrentGame.PlayerData.addAction(new ActionPlayer(waste, garbage, true));
+        GameManager.Instance.CurrentGame.PlayerData.StrikeData.resetStrike();
 
         // A life count of -1 means unlimited lives, so no life is taken.
-        if (AutoCleanupSingleton<GameManager>.Instance.CurrentGame.CurrentSettings.nbLives != -1)
+        if (GameManager.Instance.CurrentGame.CurrentSettings.nbLives != -1)
         {
-            AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.addLife(-1);
+            GameManager.Instance.CurrentGame.PlayerData.addLife(-1);
         }
     }
 
@@ -111,7 +111,7 @@ public class ModeArcade : Mode
     /// </summary>
     public void wasteEnterOnGround(Waste waste)
     {
-        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.StrikeData.resetStrike();
+        GameManager.Instance.CurrentGame.PlayerData.StrikeData.resetStrike();
     }
 
     public override string ToString()

@@ -11,7 +11,7 @@ public class ModeConfiguration : Mode
 
     public override void play()
     {
-        if (AutoCleanupSingleton<GameManager>.Instance.CurrentGame != null && AutoCleanupSingleton<GameManager>.Instance.CurrentGame.CurrentSettings != null)
+        if (GameManager.Instance.CurrentGame != null && GameManager.Instance.CurrentGame.CurrentSettings != null)
         {
             modeFinished();
         }
@@ -24,9 +24,9 @@ public class ModeConfiguration : Mode
 
         // Old settings are cleared so play does not finish this mode straight away with the
         // previous game's settings.
-        if (AutoCleanupSingleton<GameManager>.Instance.CurrentGame != null)
+        if (GameManager.Instance.CurrentGame != null)
         {
-            AutoCleanupSingleton<GameManager>.Instance.CurrentGame.deleteSettings();
+            GameManager.Instance.CurrentGame.deleteSettings();
         }
         ModeUIManager.Instance.showScreen(this);
 
@@ -43,7 +43,7 @@ public class ModeConfiguration : Mode
     /// </summary>
     public override void stopAndNext()
     {
-        AutoCleanupSingleton<ModeManager>.Instance.setMode(new ModeTuto());
+        ModeManager.Instance.setMode(new ModeTuto());
     }
 
     public override string ToString()

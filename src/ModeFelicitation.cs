@@ -21,7 +21,7 @@ public class ModeFelicitation : Mode
     {
         stop();
         // After congratulations the flow loops back to setup for a new game.
-        AutoCleanupSingleton<ModeManager>.Instance.setMode(new ModeConfiguration());
+        ModeManager.Instance.setMode(new ModeConfiguration());
     }
 
     public override void init()
@@ -41,8 +41,8 @@ public class ModeFelicitation : Mode
     public override void stop()
     {
         RoomManager<GameRoomState>.NetSend("finishedGame", null);
-        AutoCleanupSingleton<GameManager>.Instance.CurrentGame.saveGameDataJson();
-        PlayerData playerRank = AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData;
+        GameManager.Instance.CurrentGame.saveGameDataJson();
+        PlayerData playerRank = GameManager.Instance.CurrentGame.PlayerData;
         PersistanceData.saveNewRank(playerRank.Pseudo, playerRank.Score);
         ModeUIManager.onTimerFillBarEnd -= handleTimerFillBarEnd;
     }

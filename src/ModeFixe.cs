@@ -22,7 +22,7 @@ public class ModeFixe : Mode
     public override void stopAndNext()
     {
         stop();
-        AutoCleanupSingleton<ModeManager>.Instance.setMode(new ModeFelicitation());
+        ModeManager.Instance.setMode(new ModeFelicitation());
     }
 
     public override void init()
@@ -32,7 +32,7 @@ public class ModeFixe : Mode
         setSpeedRadialConveyor(0);
         setSpeedLinearConveyor(0);
 
-        List<Waste> playerDataMistakes = AutoCleanupSingleton<GameManager>.Instance.CurrentGame.PlayerData.getAllErrorPlayer();
+        List<Waste> playerDataMistakes = GameManager.Instance.CurrentGame.PlayerData.getAllErrorPlayer();
         // Caps the review at the first five mistakes, e.g. eight mistakes give five wastes.
         if (playerDataMistakes.Count > 5)
         {
@@ -45,9 +45,9 @@ public class ModeFixe : Mode
         for (int i = 0; i < playerDataMistakes.Count; i++)
         {
             // Fresh wastes are loaded by id instead of reusing the recorded mistake objects.
-            wastesToSpawns.Add(AutoCleanupSingleton<WasteGameManager>.Instance.loadWaste(playerDataMistakes[i].WasteData.WasteID));
+            wastesToSpawns.Add(WasteGameManager.Instance.loadWaste(playerDataMistakes[i].WasteData.WasteID));
         }
-        AutoCleanupSingleton<SpawnerManager>.Instance.spawnListWaste(2.2f, wastesToSpawns, true, true);
+        SpawnerManager.Instance.spawnListWaste(2.2f, wastesToSpawns, true, true);
         ModeUIManager.Instance.showScreen(this);
 
         base.init();
@@ -57,7 +57,7 @@ public class ModeFixe : Mode
     {
         modeIsLaunching = false;
         // The finished game is archived here, before congratulations.
-        AutoCleanupSingleton<GameManager>.Instance.ListGameData.Add(AutoCleanupSingleton<GameManager>.Instance.CurrentGame);
+        GameManager.Instance.ListGameData.Add(GameManager.Instance.CurrentGame);
 
 
     }

@@ -40,7 +40,7 @@ public class ModeManager : AutoCleanupSingleton<ModeManager>
     void Update()
     {
         // Modes only run once a current game exists.
-        if (AutoCleanupSingleton<GameManager>.Instance.CurrentGame != null)
+        if (GameManager.Instance.CurrentGame != null)
         {
             currentMode.play();
         }

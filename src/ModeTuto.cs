@@ -20,7 +20,7 @@ public class ModeTuto : Mode
     public override void stopAndNext()
     {
         stop();
-        AutoCleanupSingleton<ModeManager>.Instance.setMode(new ModeTutoSansFleche());
+        ModeManager.Instance.setMode(new ModeTutoSansFleche());
     }
     public override void init()
     {
@@ -34,7 +34,7 @@ public class ModeTuto : Mode
         List<Waste> list = new List<Waste>();
         for (int i = 0; i < launchWasteCount; i++)
         {
-            list.Add(AutoCleanupSingleton<SpawnerManager>.Instance.getRandomWasteInPickList());
+            list.Add(SpawnerManager.Instance.getRandomWasteInPickList());
         }
 
         // Keeps the expected count in line with the list size if it ever holds fewer wastes than
@@ -44,9 +44,9 @@ public class ModeTuto : Mode
             wasteOnMode = list.Count;
         }
 
-        AutoCleanupSingleton<RaycastManager>.Instance.clearHands();
-        AutoCleanupSingleton<SpawnerManager>.Instance.spawnListWaste(3.1f, list, true, false);
-        AutoCleanupSingleton<GarbageGameManager>.Instance.DisplayGarbages(true);   
+        RaycastManager.Instance.clearHands();
+        SpawnerManager.Instance.spawnListWaste(3.1f, list, true, false);
+        GarbageGameManager.Instance.DisplayGarbages(true);   
 
         ModeUIManager.Instance.showScreen(this);
 

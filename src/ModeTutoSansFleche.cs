@@ -21,7 +21,7 @@ public class ModeTutoSansFleche : Mode
     public override void stopAndNext()
     {
         stop();
-        AutoCleanupSingleton<ModeManager>.Instance.setMode(new ModeArcade());
+        ModeManager.Instance.setMode(new ModeArcade());
     }
 
     public override void init()
@@ -35,7 +35,7 @@ public class ModeTutoSansFleche : Mode
         List<Waste> list = new List<Waste>();
         for (int i = 0; i < launchWasteCount; i++)
         {
-            list.Add(AutoCleanupSingleton<SpawnerManager>.Instance.getRandomWasteInPickList());
+            list.Add(SpawnerManager.Instance.getRandomWasteInPickList());
         }
         if (list.Count < launchWasteCount)
         {
@@ -43,7 +43,7 @@ public class ModeTutoSansFleche : Mode
         }
 
         // Spawned with no delay, unlike the first round.
-        AutoCleanupSingleton<SpawnerManager>.Instance.spawnListWaste(0, list, false, false);
+        SpawnerManager.Instance.spawnListWaste(0, list, false, false);
         ModeUIManager.Instance.showScreen(this);
 
         base.init();

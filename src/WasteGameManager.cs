@@ -65,7 +65,7 @@ public class WasteGameManager : AutoCleanupSingleton<WasteGameManager>
         Waste temp;
         // The prefab found here is changed directly, so every later lookup of this key sees the
         // same WasteGameData.
-        if (AddressableAbstract<WasteManager>.Instance.WastesPrefabs.TryGetValue(key, out temp))
+        if (WasteManager.Instance.WastesPrefabs.TryGetValue(key, out temp))
         {
             WasteGameData wasteGameData = getWasteGameData(key);
             // A waste with no category would get no bins to aim at, so it is not returned.
