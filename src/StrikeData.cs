@@ -43,7 +43,6 @@ public class StrikeData {
     {
         if (onStrikeChange != null) {
             onStrikeChange(this);
-            int strike = this.strike;
             GameRoomManager.NetSend("playerChangeStrike", strike);
         }
     }
