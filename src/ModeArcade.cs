@@ -83,7 +83,7 @@ public class ModeArcade : Mode
         int lastScore = GameManager.Instance.CurrentGame.PlayerData.Score;
         GameManager.Instance.CurrentGame.PlayerData.addAction(new ActionPlayer(waste, garbage, false));
         GameManager.Instance.CurrentGame.PlayerData.StrikeData.addStrike();
-        GameManager.Instance.CurrentGame.PlayerData.setScore(waste.ScorePoint);
+        GameManager.Instance.CurrentGame.PlayerData.addScore(waste.ScorePoint);
 
         // Garbage bins are reshuffled each time the score crosses a multiple of 300, e.g. 280 to
         // 310 triggers once, 310 to 350 does not.

@@ -103,7 +103,7 @@ public class PlayerData
     /// Ajouter du score au joueur. La méthode ajoute la valeur fournie en argument a sa valeur de score. La valeur peut-être négative, ce qui fera diminuer le score du joueur.
     /// </summary>
     /// <param name="score">Valeur du score modifier</param>
-    public void setScore(int score)
+    public void addScore(int score)
     {
         this.score += score;
         changeScore(this.score);

@@ -88,8 +88,8 @@ public class RulesTests
         PlayerData.onScoreChange += onScore;
         PlayerData.onLifeChange += onLife;
         var player = new PlayerData(3);
-        player.setScore(10);
-        player.setScore(15);
+        player.addScore(10);
+        player.addScore(15);
         player.addLife(-1);
         player.initLife(3);
         PlayerData.onScoreChange -= onScore;
