@@ -69,11 +69,11 @@ public class PlayerData
 
     [HideInInspector]
     public static event System.Action<List<ActionPlayer>> onActionPlayerChange;
-    private void changeActionPlayer(List<ActionPlayer> nbrStrike)
+    private void changeActionPlayer(List<ActionPlayer> actionList)
     {
         if (onActionPlayerChange != null)
         {
-            onActionPlayerChange(nbrStrike);
+            onActionPlayerChange(actionList);
         }
     }
     #endregion

@@ -64,9 +64,9 @@ public class TimerUtils
         RoomManager<GameRoomState>.NetSend("playerTimer", getDigital());
     }
 
-    public void decreaseTimer(float increaseTime)
+    public void decreaseTimer(float decreaseTime)
     {
-        totalTime -= increaseTime;
+        totalTime -= decreaseTime;
         timerChanged(this);
         RoomManager<GameRoomState>.NetSend("playerTimer", getDigital());
     }

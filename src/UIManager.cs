@@ -70,15 +70,15 @@ public class UIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// "speed" is the duration in seconds: alpha moves by deltaTime/speed per frame, so 0.4 takes
-    /// about 0.4 s.
+    /// The duration is in seconds: alpha moves by deltaTime/duration per frame, so 0.4 takes about
+    /// 0.4 s.
     /// </summary>
-    IEnumerator fadeOut(float speed)
+    IEnumerator fadeOut(float duration)
     {
         fadeTransistion.alpha = 1;
         while (fadeTransistion.alpha > 0f)
         {
-            fadeTransistion.alpha -= Time.deltaTime * (1 / speed);
+            fadeTransistion.alpha -= Time.deltaTime * (1 / duration);
             yield return null;
         }
         // Clamps the overshoot, then disables the object so it stops blocking the UI.
@@ -86,13 +86,13 @@ public class UIManager : MonoBehaviour
         fadeTransistion.gameObject.SetActive(false);
     }
 
-    IEnumerator fadeIn(float speed, Action callback)
+    IEnumerator fadeIn(float duration, Action callback)
     {
         fadeTransistion.alpha = 0f;
         fadeTransistion.gameObject.SetActive(true);
         while (fadeTransistion.alpha < 1f)
         {
-            fadeTransistion.alpha += Time.deltaTime * (1 / speed);
+            fadeTransistion.alpha += Time.deltaTime * (1 / duration);
             yield return null;
         }
         // Clamps to exactly 1 before the callback swaps panels.

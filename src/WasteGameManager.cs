@@ -62,10 +62,10 @@ public class WasteGameManager : AutoCleanupSingleton<WasteGameManager>
 
     public Waste loadWaste(string key)
     {
-        Waste temp;
+        Waste wastePrefab;
         // The prefab found here is changed directly, so every later lookup of this key sees the
         // same WasteGameData.
-        if (WasteManager.Instance.WastesPrefabs.TryGetValue(key, out temp))
+        if (WasteManager.Instance.WastesPrefabs.TryGetValue(key, out wastePrefab))
         {
             WasteGameData wasteGameData = getWasteGameData(key);
             // A waste with no category would get no bins to aim at, so it is not returned.
@@ -74,8 +74,8 @@ public class WasteGameManager : AutoCleanupSingleton<WasteGameManager>
                 Debug.LogError(key + " n'a pas de waste category");
                 return null;
             }
-            temp.WasteGameData = wasteGameData;
-            return temp;
+            wastePrefab.WasteGameData = wasteGameData;
+            return wastePrefab;
         }
         return null;
     }
