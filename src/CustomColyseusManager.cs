@@ -89,7 +89,7 @@ public class CustomColyseusManager : ColyseusManager<CustomColyseusManager> {
             Debug.Log($"Created GameRoom successfully : {room.Id}");
             // Tells the lobby which room this device is in; leaveRoom sends an empty id to clear
             // it.
-            RoomManager<LobbyRoomState>.NetSend("gameRoomCreated", room.Id);
+            LobbyRoomManager.NetSend("gameRoomCreated", room.Id);
             return room;
         }
         catch {

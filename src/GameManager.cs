@@ -94,7 +94,7 @@ public class GameManager : AutoCleanupSingleton<GameManager>
         currentGame.changeState(GameState.PLAY);
         
         // Tells the room which difficulty was chosen, before local listeners start.
-        RoomManager<GameRoomState>.NetSend("playerDifficulty", (int)difficulty);
+        GameRoomManager.NetSend("playerDifficulty", (int)difficulty);
         
         startGame(currentGame);
     }
@@ -127,7 +127,7 @@ public class GameManager : AutoCleanupSingleton<GameManager>
         // The state is set to STOP after saving, so listeners see a finished game.
         currentGame.changeState(GameState.STOP);
 
-        RoomManager<GameRoomState>.NetSend("finishedGame", null);
+        GameRoomManager.NetSend("finishedGame", null);
 
         stopGame(currentGame);
     }

@@ -130,7 +130,7 @@ public class GameRoomManager : RoomManager<GameRoomState> {
     /// </summary>
     public override void leaveRoom() {
 
-        RoomManager<LobbyRoomState>.NetSend("gameRoomCreated", "");
+        LobbyRoomManager.NetSend("gameRoomCreated", "");
 
         base.leaveRoom();
     }

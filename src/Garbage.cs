@@ -116,7 +116,7 @@ public class Garbage : MonoBehaviour
     /// </summary>
     public void goodWasteEntered(Waste waste)
     {
-        RoomManager<GameRoomState>.NetSend("playerSortingAction", generateSortingAction(waste, true));
+        GameRoomManager.NetSend("playerSortingAction", generateSortingAction(waste, true));
         wasteEnterGoodGarbage(this, waste);
         playWasteSuccess(waste);
         Destroy(waste.gameObject);
@@ -128,7 +128,7 @@ public class Garbage : MonoBehaviour
     /// </summary>
     public void wrongWasteEntered(Waste waste)
     {
-        RoomManager<GameRoomState>.NetSend("playerSortingAction", generateSortingAction(waste, false));
+        GameRoomManager.NetSend("playerSortingAction", generateSortingAction(waste, false));
         wasteEnterBadGarbage(this, waste);
         playWasteError(waste);
         arrowToGoodGarbage(waste);

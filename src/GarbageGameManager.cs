@@ -32,7 +32,7 @@ public class GarbageGameManager : AutoCleanupSingleton<GarbageGameManager>
 		GameManager.onStartGame += changeGarbageByDifficultyFromGameData;
 		NetworkManager.onRandomGarbages += HandleRandomGarbagesPlaces;
 		GameRoomManager.OnRandomizeGarbages += HandleRandomGarbagesPlaces;
-		RoomManager<GameRoomState>.OnConnectionStateChange += HandleConnectionChange;
+		GameRoomManager.OnConnectionStateChange += HandleConnectionChange;
 	}
 
 	void OnDestroy()
@@ -41,7 +41,7 @@ public class GarbageGameManager : AutoCleanupSingleton<GarbageGameManager>
 		GameManager.onStartGame -= changeGarbageByDifficultyFromGameData;
 		NetworkManager.onRandomGarbages -= HandleRandomGarbagesPlaces;
 		GameRoomManager.OnRandomizeGarbages -= HandleRandomGarbagesPlaces;
-		RoomManager<GameRoomState>.OnConnectionStateChange -= HandleConnectionChange;
+		GameRoomManager.OnConnectionStateChange -= HandleConnectionChange;
 	}
 
 	/// <summary>
@@ -285,7 +285,7 @@ public class GarbageGameManager : AutoCleanupSingleton<GarbageGameManager>
 			state.positionIndex = garbage.PositionIndex;
 			states.Add(state);
 		}
-		RoomManager<GameRoomState>.NetSend ("garbages", states);
+		GameRoomManager.NetSend ("garbages", states);
 	}
 
     public void changeGarbageByDifficultyFromGameData(GameData gd)

@@ -40,7 +40,7 @@ public class ModeFelicitation : Mode
     /// </summary>
     public override void stop()
     {
-        RoomManager<GameRoomState>.NetSend("finishedGame", null);
+        GameRoomManager.NetSend("finishedGame", null);
         GameManager.Instance.CurrentGame.saveGameDataJson();
         PlayerData playerRank = GameManager.Instance.CurrentGame.PlayerData;
         PersistanceData.saveNewRank(playerRank.Pseudo, playerRank.Score);

@@ -113,6 +113,6 @@ public class ModeManager : AutoCleanupSingleton<ModeManager>
         currentMode = newMode;
         currentMode.init();
         changedMode(currentMode);
-        RoomManager<GameRoomState>.NetSend("playerMode",currentMode.ToString());
+        GameRoomManager.NetSend("playerMode",currentMode.ToString());
     }
 }

@@ -87,16 +87,16 @@ public class PlayerData
         changeLife(this.life);
 
         // The bool is false for every ordinary change; only initLife also sends it as true.
-        RoomManager<GameRoomState>.NetSend("playerLife", new Pair<int, bool>(this.life, false));
+        GameRoomManager.NetSend("playerLife", new Pair<int, bool>(this.life, false));
     }
 
     public void initLife(int initLife)
     {
         life = initLife;
         changeLife(life);
-        RoomManager<GameRoomState>.NetSend("playerLife", new Pair<int, bool>(life, false));
+        GameRoomManager.NetSend("playerLife", new Pair<int, bool>(life, false));
         // The same life is sent twice, first with false and then with true.
-        RoomManager<GameRoomState>.NetSend("playerLife", new Pair<int, bool>(life, true));
+        GameRoomManager.NetSend("playerLife", new Pair<int, bool>(life, true));
     }
 
     /// <summary>
@@ -108,7 +108,7 @@ public class PlayerData
         this.score += score;
         changeScore(this.score);
         // The total is sent to the room, not the delta.
-        RoomManager<GameRoomState>.NetSend("playerScore", this.score);
+        GameRoomManager.NetSend("playerScore", this.score);
     }
 
     /// <summary>

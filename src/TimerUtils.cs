@@ -26,7 +26,7 @@ public class TimerUtils
         totalTime = nbSecondes;
         timerChanged(this);
         // Sends the starting display to the room, so 90 seconds is sent as "01:30".
-        RoomManager<GameRoomState>.NetSend("playerTimer", getDigital());
+        GameRoomManager.NetSend("playerTimer", getDigital());
     }
 
     private void handlePauseGame(GameData gameData)
@@ -61,14 +61,14 @@ public class TimerUtils
     public void increaseTimer(float increaseTime)
     {
         totalTime += increaseTime;
-        RoomManager<GameRoomState>.NetSend("playerTimer", getDigital());
+        GameRoomManager.NetSend("playerTimer", getDigital());
     }
 
     public void decreaseTimer(float decreaseTime)
     {
         totalTime -= decreaseTime;
         timerChanged(this);
-        RoomManager<GameRoomState>.NetSend("playerTimer", getDigital());
+        GameRoomManager.NetSend("playerTimer", getDigital());
     }
 
     public void modifyTimeLeft(float seconds)
@@ -106,7 +106,7 @@ public class TimerUtils
     public void initTimer(float initTimer)
     {
         totalTime = initTimer;
-        RoomManager<GameRoomState>.NetSend("playerTimer", getDigital());
+        GameRoomManager.NetSend("playerTimer", getDigital());
     }
 
     //retourn un String avec le Compte à rebours de la game
@@ -178,7 +178,7 @@ public class TimerUtils
             timeSpawn += Time.deltaTime;
             timeLeft = totalTime - timeSpawn;
             timerChanged(this);
-            RoomManager<GameRoomState>.NetSend("playerTimer", getDigital());
+            GameRoomManager.NetSend("playerTimer", getDigital());
 
             if (isTimerEnded())
             {
