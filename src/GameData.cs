@@ -118,7 +118,7 @@ using System;
 
         statistics.SetField("games",games);
 
-        PersistanceData.WriteStatistiqueDataFromFile(statistics.ToString());
+        PersistanceData.WriteStatistiqueDataToFile(statistics.ToString());
 
     }
     #endregion

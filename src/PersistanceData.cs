@@ -204,7 +204,7 @@ public static class PersistanceData
     /// <summary>
     /// Replaces the whole content of the current day's file with contenu.
     /// </summary>
-    public static void WriteStatistiqueDataFromFile(string contenu)
+    public static void WriteStatistiqueDataToFile(string contenu)
     {
         using (StreamWriter w = File.CreateText(LoadStatistiquesFile()))
             w.Write(contenu);
